@@ -1,8 +1,8 @@
 using System.Collections;
 using System;
 using UnityEngine;
+using UnityStandardAssets.Vehicles.Car;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 
 public class CarUserControl : MonoBehaviour
 {

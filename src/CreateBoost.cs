@@ -16,14 +16,15 @@ public class CreateBoost : MonoBehaviour
     {
         Cnt = 0;
 
-        // The counting loop advances i by incre + 1 per pass, while the spawn loop below advances
-        // by incre and starts at 3 or 6, so the two counts can differ; the arrays are sized from
-        // this first pass.
+        // The counting loop steps like the spawn loop below, so the arrays hold every pickup it
+        // lays.
         int incre = mPoints.childCount / 8;
-        for (int i = 0; i < mPoints.childCount - 10; i++)
+        // Track5 starts spawning further along the waypoint list than other tracks; the last ten
+        // waypoints never get a boost.
+        int incre2 = (SceneManager.GetActiveScene().name == "Track5") ? 6 : 3;
+        for (int i = incre2; i < mPoints.childCount - 10; i += incre)
         {
             Cnt++;
-            i += incre;
         }
 
         mBoostObjClone = new GameObject[Cnt];
@@ -31,9 +32,6 @@ public class CreateBoost : MonoBehaviour
         mBoostObjRight = new GameObject[Cnt];
 
         Cnt = 0;
-        // Track5 starts spawning further along the waypoint list than other tracks; the last ten
-        // waypoints never get a boost.
-        int incre2 = (SceneManager.GetActiveScene().name == "Track5") ? 6 : 3;
 
         for (int i = incre2; i < mPoints.childCount - 10; i += incre)
         {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityStandardAssets.Vehicles.Car;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

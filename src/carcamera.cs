@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityStandardAssets.Vehicles.Car;
 
 public class carcamera : MonoBehaviour{
 
