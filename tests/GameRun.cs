@@ -65,5 +65,16 @@ public static class GameRun
         Assert.Equal(GameUi.GameScr.GamePlayScr, GameUi.Scr);
     }
 
+    /// <summary>Runs frames while tilting the device toward the route ahead, as a player steers.</summary>
+    public static void Drive(int frames)
+    {
+        for (int i = 0; i < frames && !Application.HasQuit; i++)
+        {
+            var local = Player.InverseTransformPoint(Player.GetComponent<WaypointFollow>().target.position);
+            Input.acceleration = new Vector3(Mathf.Clamp(Mathf.Atan2(local.x, local.z) * Mathf.Rad2Deg / 20f, -1f, 1f), 0f, 0f);
+            Runtime.Frame();
+        }
+    }
+
     public static Transform Player => Obj("Player").transform.GetChild(GameShop.mCarSel);
 }

@@ -125,7 +125,7 @@ namespace UnityEngine
                 float before = own.Count == 0 ? rb.transform.position.y : own.Min(c => c.WorldBounds.min.y);
                 rb.Integrate(dt);
                 if (own.Count == 0 || rb.velocity.y > 0f) continue;
-                // A falling body that comes down onto a box without a body stops on its top.
+                // A falling body that comes down onto a box without a body stops on its top, and stops tipping.
                 foreach (var c in own)
                 {
                     var b = c.WorldBounds;
@@ -136,6 +136,7 @@ namespace UnityEngine
                         {
                             rb.transform.position += new Vector3(0f, sb.max.y - b.min.y, 0f);
                             rb.velocity = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
+                            rb.angularVelocity = new Vector3(0f, rb.angularVelocity.y, 0f);
                             b = c.WorldBounds;
                         }
                     }

@@ -39,6 +39,12 @@ namespace UnityStandardAssets.Vehicles.Car
             BrakeInput = footbrake < 0f ? Mathf.Min(-footbrake, 1f) : 0f;
             handbrake = Mathf.Clamp01(handbrake);
             float dt = Time.deltaTime;
+            // On its side or roof the wheels are off the ground: no drive or steering, and it scrapes to a stop.
+            if (transform.up.y < 0.5f)
+            {
+                accel = steering = BrakeInput = 0f;
+                handbrake = 0.2f;
+            }
 
             Vector3 v = Body.velocity;
             Vector3 flat = new Vector3(v.x, 0f, v.z);
