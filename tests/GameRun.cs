@@ -56,12 +56,12 @@ public static class GameRun
 
     public static string Text(string path) => Obj(path).GetComponent<UnityEngine.UI.Text>().text;
 
-    /// <summary>Starts a race on a level from the menu: the level list, the mode screen, the shop, play and the intro.</summary>
+    /// <summary>Starts a race on a level from the menu: the level list, the mode screen, the shop, play, then the intro.</summary>
     public static void Race(int level)
     {
-        Do("click Next", "level " + level, "click NextFromMode", "play", "frames 700");
+        Do("click Next", "level " + level, "click NextFromMode", "play");
+        for (int i = 0; i < 2000 && GameUi.Scr != GameUi.GameScr.GamePlayScr; i++) Runtime.Frame();
         Assert.StartsWith("Track", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Runtime.Frames(250);
         Assert.Equal(GameUi.GameScr.GamePlayScr, GameUi.Scr);
     }
 
