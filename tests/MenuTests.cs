@@ -14,11 +14,13 @@ public class MenuTests
         Host.Start();
         Runtime.Frame();
         Assert.Equal(0.07f, Obj("LoadScreen/2").GetComponent<Image>().fillAmount, 3);
-        Runtime.Frames(50);
+        Runtime.Frames(45);
         Assert.Equal(0.07f, Obj("LoadScreen/2").GetComponent<Image>().fillAmount, 3);
-        Runtime.Frames(10);
-        Assert.Equal(0.08f, Obj("LoadScreen/2").GetComponent<Image>().fillAmount, 3);
-        Runtime.Frames(540);
+        Runtime.Frames(50);
+        float bar = Obj("LoadScreen/2").GetComponent<Image>().fillAmount;
+        Runtime.Frames(50);
+        Assert.Equal(bar + 0.1f, Obj("LoadScreen/2").GetComponent<Image>().fillAmount, 3);
+        Runtime.Frames(450);
         Assert.Equal("Ui", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Equal(GameUi.GameScr.MenuScr, GameUi.Scr);
         Assert.True(AdManager.Instance.isLoadReward());

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -121,7 +120,7 @@ namespace UnityEngine
     {
         internal MonoBehaviour mOwner;
         internal IEnumerator mRoutine;
-        internal float mWaitUntil;
+        internal double mWaitUntil;
         internal int mResumeFrame;
     }
 

@@ -60,12 +60,12 @@ namespace UnityEngine
                 Physics.Step(dt);
             }
             foreach (var b in Live()) Call(b, "Update");
-            Time.time += dt;
+            Time.sTime += dt;
             Time.timeSinceLevelLoad += dt;
             foreach (var co in sCoroutines.ToList())
             {
                 if (co.mOwner.mDestroyed || !co.mOwner.gameObject.activeInHierarchy) { sCoroutines.Remove(co); continue; }
-                if (Time.time < co.mWaitUntil || sFrame < co.mResumeFrame) continue;
+                if (Time.sTime + 1e-4 < co.mWaitUntil || sFrame < co.mResumeFrame) continue;
                 Step(co);
             }
             foreach (var b in Live()) Call(b, "LateUpdate");
@@ -153,7 +153,7 @@ namespace UnityEngine
         {
             if (!co.mRoutine.MoveNext()) { sCoroutines.Remove(co); return false; }
             co.mResumeFrame = sFrame + 1;
-            co.mWaitUntil = co.mRoutine.Current is WaitForSeconds w ? Time.time + w.mSeconds : 0f;
+            co.mWaitUntil = co.mRoutine.Current is WaitForSeconds w ? Time.sTime + w.mSeconds : 0.0;
             return true;
         }
 
@@ -230,7 +230,8 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time;
+        internal static double sTime;
+        public static float time => (float)sTime;
         public static float deltaTime = Runtime.FrameTime;
         public static float fixedDeltaTime = Runtime.FrameTime;
         public static float timeScale = 1f;
