@@ -18,6 +18,7 @@ public class GameOver : MonoBehaviour
     void Start()
     {
         mCnt = 0;
+        mTimeArray = new float[5];
 
         for(int i = 0; i < 5; i++)
         {

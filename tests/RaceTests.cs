@@ -199,7 +199,7 @@ public class RaceTests
         Drive(1400);
         Assert.True(engine.pitch > pitch && engine.isPlaying);
         Assert.False(Obj("Hints/Hint0").GetComponent<MeshRenderer>().enabled);
-        Drive(1000);
-        Assert.True(Obj("Hints/Hint1").GetComponent<MeshRenderer>().enabled);
+        for (int i = 0; i < 1500 && !Obj("Hints/Hint1").GetComponent<MeshRenderer>().enabled; i++) Drive(1);
+        Assert.InRange(Time.timeSinceLevelLoad, 50f, 50.1f);
     }
 }

@@ -124,18 +124,18 @@ namespace UnityEngine
                 var own = colliders.Where(c => !c.isTrigger && c.attachedRigidbody == rb).ToList();
                 float before = own.Count == 0 ? rb.transform.position.y : own.Min(c => c.WorldBounds.min.y);
                 rb.Integrate(dt);
-                if (own.Count == 0 || rb.velocity.y > 0f) continue;
-                // A falling body that comes down onto a box without a body stops on its top, and stops tipping.
+                // A body that comes down onto a box without a body, or stands over its top, stops on
+                // its top and stops tipping.
                 foreach (var c in own)
                 {
                     var b = c.WorldBounds;
                     foreach (var s in statics)
                     {
                         var sb = s.WorldBounds;
-                        if (b.OverlapsXZ(sb) && before >= sb.max.y - Contact && b.min.y < sb.max.y)
+                        if (b.OverlapsXZ(sb) && b.min.y < sb.max.y && (before >= sb.max.y - Contact || Center(b).y >= sb.max.y))
                         {
                             rb.transform.position += new Vector3(0f, sb.max.y - b.min.y, 0f);
-                            rb.velocity = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
+                            rb.velocity = new Vector3(rb.velocity.x, Mathf.Max(rb.velocity.y, 0f), rb.velocity.z);
                             rb.angularVelocity = new Vector3(0f, rb.angularVelocity.y, 0f);
                             b = c.WorldBounds;
                         }

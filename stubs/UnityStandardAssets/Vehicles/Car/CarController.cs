@@ -43,7 +43,7 @@ namespace UnityStandardAssets.Vehicles.Car
             if (transform.up.y < 0.5f)
             {
                 accel = steering = BrakeInput = 0f;
-                handbrake = 0.2f;
+                handbrake = 1f;
             }
 
             Vector3 v = Body.velocity;
