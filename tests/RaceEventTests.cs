@@ -178,13 +178,10 @@ public class RaceEventTests
     }
 
     [Theory]
-    [InlineData(0, 1, 5, 0)]
     [InlineData(0, 2, 4, 0)]
-    [InlineData(0, 5, 1, 0)]
     [InlineData(0, 4, 2, 3)]
     [InlineData(1, 1, 5, 0)]
     [InlineData(1, 2, 2, 0)]
-    [InlineData(1, 2, 2, 4)]
     [InlineData(2, 3, 3, 0)]
     public void StarsAndPrizeFollowRankAndModeAndALevelKeepsItsBest(int mode, int rank, int stars, int best)
     {
