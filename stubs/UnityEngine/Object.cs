@@ -33,7 +33,6 @@ namespace UnityEngine
     {
         internal readonly List<Component> mComponents = new List<Component>();
         internal bool mActiveSelf = true;
-        internal bool mAwoken;
         public string tag = "Untagged";
 
         public GameObject(string name = "GameObject", params Type[] components)
@@ -50,7 +49,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => mActiveSelf;
         public bool activeInHierarchy => !mDestroyed && mActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -132,8 +130,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { mSeconds = seconds; }
     }
 
-    public enum Space { World, Self }
-
     public class Transform : Component, IEnumerable
     {
         internal Transform mParent;
@@ -177,12 +173,7 @@ namespace UnityEngine
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
 
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            var q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = mLocalRotation * q;
-            else rotation = q * rotation;
-        }
+        public void Rotate(Vector3 eulers) => localRotation = mLocalRotation * Quaternion.Euler(eulers);
 
         public void LookAt(Transform target) => LookAt(target.position);
         public void LookAt(Vector3 worldPosition)

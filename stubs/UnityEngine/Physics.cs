@@ -11,7 +11,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public float mass = 1f;
-        public float drag;
         public float angularDrag = 0.05f;
         public bool useGravity = true;
         public Vector3 velocity;
@@ -21,7 +20,6 @@ namespace UnityEngine
 
         public bool IsSleeping() => mSleeping;
         public void WakeUp() => mSleeping = false;
-        public void Sleep() => mSleeping = true;
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { velocity += Change(force, mode, mass); mSleeping = false; }
         public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.rotation * force, mode);
@@ -48,7 +46,6 @@ namespace UnityEngine
         internal void Integrate(float dt)
         {
             if (useGravity) velocity += Physics.gravity * dt;
-            velocity *= 1f / (1f + drag * dt);
             angularVelocity *= 1f / (1f + angularDrag * dt);
             transform.position += velocity * dt;
             float w = angularVelocity.magnitude;
@@ -92,18 +89,14 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Rigidbody rigidbody { get; internal set; }
-        public Collider collider { get; internal set; }
-        public Transform transform => gameObject.transform;
         public ContactPoint[] contacts { get; internal set; }
     }
 
     public struct RaycastHit
     {
         public Transform transform { get; internal set; }
-        public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -189,7 +182,6 @@ namespace UnityEngine
         {
             gameObject = body != null ? body.gameObject : other.gameObject,
             rigidbody = body,
-            collider = other,
             contacts = new[] { new ContactPoint { point = point } }
         };
 
@@ -213,7 +205,7 @@ namespace UnityEngine
                 if (b.Contains(origin) || !Slab(origin, d, b, out float t, out Vector3 n) || t > best) continue;
                 best = t;
                 found = true;
-                hitInfo = new RaycastHit { transform = c.transform, collider = c, point = origin + d * t, normal = n, distance = t };
+                hitInfo = new RaycastHit { transform = c.transform, point = origin + d * t, normal = n };
             }
             return found;
         }

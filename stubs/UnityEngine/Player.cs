@@ -69,7 +69,6 @@ namespace UnityEngine
 
         public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("[open url] " + url); }
         public static void Quit() { sQuit = true; Debug.Log("[quit]"); }
-        public static void Reset() => sQuit = false;
     }
 
     public static class Debug
@@ -168,7 +167,6 @@ namespace UnityEngine
             sValues.TryGetValue(key, out var v) && int.TryParse(v, NumberStyles.Integer, Inv, out var i) ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) =>
             sValues.TryGetValue(key, out var v) && float.TryParse(v, NumberStyles.Float, Inv, out var f) ? f : defaultValue;
-        public static bool HasKey(string key) => sValues.ContainsKey(key);
         public static void DeleteAll() => sValues.Clear();
 
         public static void ReadFile(string path)

@@ -44,7 +44,6 @@ namespace UnityEngine
             finally { sBuilding = false; }
             foreach (var b in sComponents.OfType<MonoBehaviour>().ToList())
                 AwakeOne(b);
-            foreach (var o in sObjects.ToList()) o.mAwoken = o.activeInHierarchy;
         }
 
         /// <summary>Runs one frame.</summary>
