@@ -111,10 +111,11 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             var colliders = Live();
-            var statics = colliders.Where(c => !c.isTrigger && c.attachedRigidbody == null).ToList();
+            var bodies = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
+            var statics = colliders.Where(c => !c.isTrigger && bodies[c] == null).ToList();
             foreach (var rb in Runtime.sComponents.OfType<Rigidbody>().Where(r => r.gameObject.activeInHierarchy).ToList())
             {
-                var own = colliders.Where(c => !c.isTrigger && c.attachedRigidbody == rb).ToList();
+                var own = colliders.Where(c => !c.isTrigger && bodies[c] == rb).ToList();
                 float before = own.Count == 0 ? rb.transform.position.y : own.Min(c => c.WorldBounds.min.y);
                 rb.Integrate(dt);
                 // A body that comes down onto a box without a body, or stands over its top, stops on
@@ -135,14 +136,13 @@ namespace UnityEngine
                     }
                 }
             }
-            Contacts(Live());
+            Contacts(colliders, bodies);
         }
 
-        static void Contacts(List<Collider> colliders)
+        static void Contacts(List<Collider> colliders, Dictionary<Collider, Rigidbody> bodies)
         {
             var now = new HashSet<(Collider, Collider)>();
             var bounds = colliders.ToDictionary(c => c, c => c.WorldBounds);
-            var bodies = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
