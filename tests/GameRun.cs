@@ -60,9 +60,15 @@ public static class GameRun
     public static void Race(int level)
     {
         Do("click Next", "level " + level, "click NextFromMode", "play");
-        for (int i = 0; i < 2000 && GameUi.Scr != GameUi.GameScr.GamePlayScr; i++) Runtime.Frame();
+        Until(() => GameUi.Scr == GameUi.GameScr.GamePlayScr, 2000);
         Assert.StartsWith("Track", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Assert.Equal(GameUi.GameScr.GamePlayScr, GameUi.Scr);
+    }
+
+    /// <summary>Runs frames, steering when drive is set, until done; fails if it is not within frames.</summary>
+    public static void Until(Func<bool> done, int frames, bool drive = false)
+    {
+        for (int i = 0; i < frames && !done(); i++) if (drive) Drive(1); else Runtime.Frame();
+        Assert.True(done(), "within " + frames + " frames");
     }
 
     /// <summary>Runs frames while tilting the device toward the route ahead, as a player steers.</summary>

@@ -17,12 +17,6 @@ public class RaceEventTests
     static bool Shown(string path) => Obj(path).activeInHierarchy && Obj(path).GetComponent<Text>().enabled;
     static int StarsShown => Obj(Over + "0/1").transform.Cast<Transform>().Count(s => s.gameObject.activeSelf);
 
-    static void Until(Func<bool> done, int frames, bool drive = false)
-    {
-        for (int i = 0; i < frames && !done(); i++) if (drive) Drive(1); else Runtime.Frame();
-        Assert.True(done(), "within " + frames + " frames");
-    }
-
     /// <summary>A fresh install's track for a mode, loaded straight and run into the race.</summary>
     static void Track(int mode)
     {

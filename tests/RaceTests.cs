@@ -94,7 +94,7 @@ public class RaceTests
         Player.rotation = Quaternion.LookRotation(-Player.forward);
         Player.GetComponent<Rigidbody>().velocity = Vector3.zero;
         Do("tilt 0");
-        for (int i = 0; i < 600 && Text("GameCanvas/HUD/2") != "Wrong Direction"; i++) Runtime.Frame();
+        Until(() => Text("GameCanvas/HUD/2") == "Wrong Direction", 600);
         Assert.Equal("Wrong Direction", Text("GameCanvas/HUD/2"));
     }
 
@@ -167,9 +167,9 @@ public class RaceTests
             Assert.Equal(order.IndexOf(Rival(i)) + 1, Rival(i).GetComponent<CarAIControl>().mOppRank);
 
         var follow = Player.GetComponent<WaypointFollow>();
-        for (int i = 0; i < 1000 && follow.getCurrentPath().name == "Path"; i++) Drive(1);
+        Until(() => follow.getCurrentPath().name != "Path", 1000, drive: true);
         Assert.Equal("Path2", follow.getCurrentPath().name);
-        for (int i = 0; i < 1000 && follow.getCurrentPath().name == "Path2"; i++) Drive(1);
+        Until(() => follow.getCurrentPath().name != "Path2", 1000, drive: true);
         Assert.Equal("Path", follow.getCurrentPath().name);
         Assert.True(OffRoute(Player) < 12f);
     }
@@ -199,7 +199,7 @@ public class RaceTests
         Drive(1400);
         Assert.True(engine.pitch > pitch && engine.isPlaying);
         Assert.False(Obj("Hints/Hint0").GetComponent<MeshRenderer>().enabled);
-        for (int i = 0; i < 1500 && !Obj("Hints/Hint1").GetComponent<MeshRenderer>().enabled; i++) Drive(1);
+        Until(() => Obj("Hints/Hint1").GetComponent<MeshRenderer>().enabled, 1500, drive: true);
         Assert.InRange(Time.timeSinceLevelLoad, 50f, 50.1f);
     }
 }
