@@ -10,7 +10,7 @@ using UnityEngine.UI;
 public static class Host
 {
     public const string Help =
-        "frames N | click WORD | level N | arrow N | play | steer V | view | sound V | music V | tilt X | tap X Y | drag DX DY | key escape | pause | focus | show";
+        "frames N | click WORD | level N | arrow N | play | steer V | view | sound V | music V | tilt X | tap X Y [N] | drag DX DY | key escape | pause | focus | show";
 
     /// <summary>Registers the scene layouts and loads the first scene, as the player does at start.</summary>
     public static void Start(string scene = "GameLoad")
@@ -48,7 +48,8 @@ public static class Host
             case "tap":
                 Input.mousePosition = new Vector3(Num(args[0]), Num(args[1]), 0f);
                 Input.SetMouseButton(0, true);
-                Runtime.Frame();
+                for (int i = args.Length > 2 ? int.Parse(args[2]) : 1; i > 0 && !Application.HasQuit; i--)
+                    Runtime.Frame();
                 Input.SetMouseButton(0, false);
                 break;
             case "drag":
@@ -78,10 +79,30 @@ public static class Host
 
     public static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
+    /// <summary>
+    /// Where the car is against its route, at its progress point: metres off the centre line and the
+    /// heading's angle from the route's direction, as the road ahead would show it on a phone.
+    /// </summary>
+    static string Route(WaypointFollow follow)
+    {
+        var p = follow.circuit.GetRoutePoint(follow.progressDistance);
+        var right = Vector3.Cross(Vector3.up, p.direction);
+        var forward = follow.transform.forward;
+        float offset = Vector3.Dot(follow.transform.position - p.position, right);
+        float angle = Mathf.Atan2(Vector3.Dot(forward, right), Vector3.Dot(forward, p.direction)) * Mathf.Rad2Deg;
+        return "route: " + Side(offset, " m") + " of the centre line, heading " + Side(angle, " deg") + " of the route";
+    }
+
+    static string Side(float value, string unit) =>
+        Mathf.Abs(value).ToString("0.0", CultureInfo.InvariantCulture) + unit + (value < 0f ? " left" : " right");
+
     /// <summary>The screen and each shown text, sprite and bar with its object's path.</summary>
     public static string Show()
     {
         var sb = new StringBuilder("screen: " + GameUi.Scr + "\n");
+        var car = Find<CarUserControl>();
+        if (GameUi.Scr == GameUi.GameScr.GamePlayScr && car != null)
+            sb.Append(Route(car.GetComponent<WaypointFollow>())).Append('\n');
         foreach (var o in Runtime.Objects.Where(o => o.activeInHierarchy))
         {
             var text = o.GetComponent<Text>();
