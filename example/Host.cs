@@ -96,12 +96,12 @@ public static class Host
     static string Side(float value, string unit) =>
         Mathf.Abs(value).ToString("0.0", CultureInfo.InvariantCulture) + unit + (value < 0f ? " left" : " right");
 
-    /// <summary>The screen and each shown text, sprite and bar with its object's path.</summary>
+    /// <summary>The screen, in a race the player's car against its route, and each shown text, sprite and bar with its object's path.</summary>
     public static string Show()
     {
         var sb = new StringBuilder("screen: " + GameUi.Scr + "\n");
-        var car = Find<CarUserControl>();
-        if (GameUi.Scr == GameUi.GameScr.GamePlayScr && car != null)
+        var car = GameUi.Scr == GameUi.GameScr.GamePlayScr ? Find<CarUserControl>() : null;
+        if (car != null)
             sb.Append(Route(car.GetComponent<WaypointFollow>())).Append('\n');
         foreach (var o in Runtime.Objects.Where(o => o.activeInHierarchy))
         {
