@@ -77,6 +77,7 @@ public class CarAIControl : MonoBehaviour
     Vector3 jumpforce;
     float changeAng;
     public bool jump;
+    bool isSky;
     int Cnt;
 
     private void Awake()
@@ -307,9 +308,8 @@ public class CarAIControl : MonoBehaviour
                     m_CarController.Move(steer, accelBrakeInput, accelBrakeInput, 0f);
                     ApplyPower(mCarPower);
                     mOppTime = (Time.time - CarUserControl.StartTime);
-                        // Both coroutines start every physics step. While jump is true, each step
-                        // adds another jump force, and each of those coroutines clears jump and
-                        // the boost 2 seconds later.
+                        // Both coroutines start every physics step. A jump adds its force on its
+                        // first step only, and clears jump and the boost 2 seconds later.
                         StartCoroutine(Boost(mBoostPower));
                         StartCoroutine(ApplyJumpForce(steer));
                 }
@@ -700,8 +700,9 @@ public class CarAIControl : MonoBehaviour
     /// </summary>
     IEnumerator ApplyJumpForce(float mSteer)
     {
-        if (jump)
+        if (jump && !isSky)
         {
+            isSky = true;
             float power = (360 / oppSpeed) * 1600 * Time.deltaTime;
             if (oppSpeed < 70)
             {
@@ -728,6 +729,7 @@ public class CarAIControl : MonoBehaviour
             // Two seconds after the jump, jump is cleared and the boost is cancelled.
             yield return new WaitForSeconds(2.0f);
             jump = false;
+            isSky = false;
             if(!jump){
                 mBoostVal = 0;
                 mBoostPower = 0;

@@ -361,7 +361,7 @@ public class CarUserControl : MonoBehaviour
                 mActionType = 0;
             }
 
-            if (transform.root.name == "RivalCar")
+            if (transform.root.name == "RivalCar" && col.rigidbody != null)
             {
                 var opponent = col.rigidbody.GetComponent<CarAIControl>();
                 if (opponent != null)

@@ -45,12 +45,12 @@ public class CreateBoost : MonoBehaviour
 
             // Left and right pickups are offset 10 units along the centre clone's right axis, so
             // the centre clone must be rotated first.
-            mBoostObjLeft[Cnt] = Instantiate(mBoostObj, this.transform.InverseTransformPoint(tmpPos - mBoostObjClone[Cnt].transform.right * 10F), Quaternion.identity);
+            mBoostObjLeft[Cnt] = Instantiate(mBoostObj, tmpPos - mBoostObjClone[Cnt].transform.right * 10F, Quaternion.identity);
             mBoostObjLeft[Cnt].transform.localEulerAngles = mPoints.GetChild(i).transform.localEulerAngles;
             mBoostObjLeft[Cnt].transform.SetParent(this.transform);
             mBoostObjLeft[Cnt].transform.name = "BoostLeft" + Cnt;
 
-            mBoostObjRight[Cnt] = Instantiate(mBoostObj, this.transform.InverseTransformPoint(tmpPos + mBoostObjClone[Cnt].transform.right * 10F), Quaternion.identity);
+            mBoostObjRight[Cnt] = Instantiate(mBoostObj, tmpPos + mBoostObjClone[Cnt].transform.right * 10F, Quaternion.identity);
             mBoostObjRight[Cnt].transform.localEulerAngles = mPoints.GetChild(i).transform.localEulerAngles;
             mBoostObjRight[Cnt].transform.SetParent(this.transform);
             mBoostObjRight[Cnt].transform.name = "BoostRight" + Cnt;

@@ -261,7 +261,7 @@ public class GameController : MonoBehaviour
 
                         // The player is knocked out the same way, which leaves gameplay for the
                         // elimination screen.
-                        if (GameShop.GameMode == GameShop.Elimination && mTime < 1 && transform.GetChild(GameShop.mCarSel).GetComponent<CarUserControl>().mPlrRank == mTotalPlayer)
+                        if (GameShop.GameMode == GameShop.Elimination && mTime < 1 && !yougone && transform.GetChild(GameShop.mCarSel).GetComponent<CarUserControl>().mPlrRank == mTotalPlayer)
                         {
                             AdManager.Instance.ShowInterstitial();
                             PlayClip("eliminate");

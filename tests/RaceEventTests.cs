@@ -242,6 +242,7 @@ public class RaceEventTests
         EndCountdown();
         Runtime.Frame();
         Assert.Equal(GameUi.GameScr.EliminationScr, GameUi.Scr);
+        Assert.Equal(1, Obj("Player").components.OfType<AudioSource>().Single(a => a.lastOneShot?.name == "Eliminate").oneShots);
         Assert.All(Rivals, r => Assert.True(r.gameObject.activeSelf));
         float yaw = Player.eulerAngles.y;
         Runtime.Frames(20);

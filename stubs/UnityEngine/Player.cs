@@ -91,6 +91,7 @@ namespace UnityEngine
         public float pitch = 1f;
         public bool loop;
         public AudioClip lastOneShot;
+        public int oneShots;
         float mStart = float.MaxValue, mEnd;
 
         public bool isPlaying => clip != null && Time.time >= mStart && (loop || Time.time < mEnd);
@@ -100,7 +101,7 @@ namespace UnityEngine
             mStart = Time.time + delay;
             mEnd = mStart + (clip != null ? clip.length : 0f);
         }
-        public void PlayOneShot(AudioClip c) => lastOneShot = c;
+        public void PlayOneShot(AudioClip c) { lastOneShot = c; oneShots++; }
         public void Pause() => mStart = float.MaxValue;
         public void Stop() => mStart = float.MaxValue;
     }
