@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -49,27 +48,27 @@ public class GameUi : MonoBehaviour
         // Panels are found by child index, so the hierarchy order under this object must match
         // these indices. Children 3 and 5 are used directly elsewhere: child 3 is the top bar and
         // child 5 is the loading screen.
-        this.mMainMenu = ((Component) this.transform.GetChild(0)).gameObject;
-        this.mGameShop = ((Component) this.transform.GetChild(1)).gameObject;
-        this.mGameLev = ((Component) this.transform.GetChild(2)).gameObject;
-        this.mNotEnough = ((Component) this.transform.GetChild(4)).gameObject;
-        this.mGameMode = ((Component) this.transform.GetChild(6)).gameObject;
-        this.mGameSetting = ((Component) this.transform.GetChild(7)).gameObject;
-        this.mGameExit = ((Component) this.transform.GetChild(8)).gameObject;
+        this.mMainMenu = this.transform.GetChild(0).gameObject;
+        this.mGameShop = this.transform.GetChild(1).gameObject;
+        this.mGameLev = this.transform.GetChild(2).gameObject;
+        this.mNotEnough = this.transform.GetChild(4).gameObject;
+        this.mGameMode = this.transform.GetChild(6).gameObject;
+        this.mGameSetting = this.transform.GetChild(7).gameObject;
+        this.mGameExit = this.transform.GetChild(8).gameObject;
         for (int index = 0; index < this.mGameLev.transform.GetChild(1).GetChild(0).childCount; ++index)
         {
           // Copy the loop variable so each button's lambda keeps its own level index. Without the
           // copy, every listener would capture the same variable.
           int id = index;
-          ((UnityEvent) ((Component) this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index)).GetComponent<Button>().onClick).AddListener((UnityAction) (() => this.OnClickLev(id)));
+          this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index).GetComponent<Button>().onClick.AddListener(() => this.OnClickLev(id));
         }
-        ((Component) this.mGameSetting.transform.GetChild(1).GetChild(1)).GetComponent<Slider>().value = GameUi.mSndVal;
-        ((Component) this.mGameSetting.transform.GetChild(1).GetChild(3)).GetComponent<Slider>().value = GameUi.mMusicVal;
+        this.mGameSetting.transform.GetChild(1).GetChild(1).GetComponent<Slider>().value = GameUi.mSndVal;
+        this.mGameSetting.transform.GetChild(1).GetChild(3).GetComponent<Slider>().value = GameUi.mMusicVal;
         // The music source exists only in the "Ui" scene, which is why every use of it below
         // checks for null first.
         this.mSrc_Bg = this.gameObject.AddComponent<AudioSource>();
         this.PlayBg();
-        ((Component) this.ShopCars.transform).GetComponent<GameShop>().GetData();
+        this.ShopCars.transform.GetComponent<GameShop>().GetData();
         // Clear the load guard so LoadGamePlay can start a track again after returning to the
         // menu.
         GameUi.isLevLoad = false;
@@ -84,17 +83,17 @@ public class GameUi : MonoBehaviour
       // refreshing below runs there.
       if (SceneManager.GetActiveScene().name != "Ui")
         return;
-      if ((Object) this.mSrc_Bg != (Object) null)
+      if (this.mSrc_Bg != null)
         this.mSrc_Bg.volume = GameUi.mMusicVal;
-      ((Component) this.mGameShop.transform.GetChild(7)).gameObject.SetActive(GameShop.mCarPrize[GameShop.mCurCarSel] > 0);
+      this.mGameShop.transform.GetChild(7).gameObject.SetActive(GameShop.mCarPrize[GameShop.mCurCarSel] > 0);
       switch (GameUi.Scr)
       {
         case GameUi.GameScr.MenuScr:
           if (!Input.GetKeyDown(KeyCode.Escape))
             break;
           GameUi.Scr = GameUi.GameScr.ExitScr;
-          ((Component) this.mGameExit.transform).GetComponent<Animator>().SetInteger("Motion", 1);
-          ((Component) this.mMainMenu.transform).GetComponent<Animator>().SetInteger("Motion", 1);
+          this.mGameExit.transform.GetComponent<Animator>().SetInteger("Motion", 1);
+          this.mMainMenu.transform.GetComponent<Animator>().SetInteger("Motion", 1);
           break;
         case GameUi.GameScr.LevlScr:
           for (int index1 = 0; index1 < this.mGameLev.transform.GetChild(1).GetChild(0).childCount; ++index1)
@@ -105,68 +104,68 @@ public class GameUi : MonoBehaviour
             int unlockCondition = GameShop.UnlockCondition[index1, 1];
             string str = string.Empty;
             if (unlockCondition < 1)
-              str = (object) GameShop.UnlockCondition[index1, 0] + " needed to unlock.";
+              str = GameShop.UnlockCondition[index1, 0] + " needed to unlock.";
             else
               str = GameShop.CarName[GameShop.UnlockCondition[index1, 1]] + " to unlock.";
-            ((Component) this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index1).GetChild(1).GetChild(1).GetChild(0)).GetComponent<Text>().text = str;
-            ((Component) this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index1).GetChild(1)).gameObject.SetActive(GameShop.GetTotalStar() < GameShop.UnlockCondition[index1, 0] || GameShop.mCarPrize[unlockCondition] > 0);
-            bool activeSelf = ((Component) this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index1).GetChild(1)).gameObject.activeSelf;
-            ((Component) this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index1).GetChild(0)).gameObject.SetActive(!activeSelf);
-            ((Component) this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index1).GetChild(2)).gameObject.SetActive(!activeSelf);
+            this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index1).GetChild(1).GetChild(1).GetChild(0).GetComponent<Text>().text = str;
+            this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index1).GetChild(1).gameObject.SetActive(GameShop.GetTotalStar() < GameShop.UnlockCondition[index1, 0] || GameShop.mCarPrize[unlockCondition] > 0);
+            bool activeSelf = this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index1).GetChild(1).gameObject.activeSelf;
+            this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index1).GetChild(0).gameObject.SetActive(!activeSelf);
+            this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index1).GetChild(2).gameObject.SetActive(!activeSelf);
             for (int index2 = 0; index2 < this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index1).GetChild(0).childCount; ++index2)
             {
               // Only the earned stars get the filled sprite. Stars past LevStar[index1] keep the
               // sprite they already have.
               if (index2 < GameShop.LevStar[index1])
-                ((Component) this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index1).GetChild(0).GetChild(index2)).GetComponent<Image>().sprite = Resources.Load<Sprite>("ui/star0");
+                this.mGameLev.transform.GetChild(1).GetChild(0).GetChild(index1).GetChild(0).GetChild(index2).GetComponent<Image>().sprite = Resources.Load<Sprite>("ui/star0");
             }
           }
           break;
         case GameUi.GameScr.ShopScr:
-          ((Component) this.mGameShop.transform.GetChild(5)).GetComponent<Text>().text = GameShop.CarName[GameShop.mCurCarSel];
-          ((Component) this.mGameShop.transform.GetChild(6)).gameObject.SetActive(GameShop.mCarPrize[GameShop.mCurCarSel] > 0);
-          ((Component) this.mGameShop.transform.GetChild(6).GetChild(0)).GetComponent<Text>().text = GameShop.mCarPrize[GameShop.mCurCarSel] + string.Empty;
-          ((Component) this.mGameShop.transform.GetChild(7)).gameObject.SetActive(GameShop.mCarPrize[GameShop.mCurCarSel] > 0);
-          ((Component) this.mGameShop.transform.GetChild(8)).gameObject.SetActive(GameShop.mCarPrize[GameShop.mCurCarSel] == 0 && this.mStartPlay == 0);
-          ((Component) this.mGameShop.transform.GetChild(4).GetChild(0).GetChild(0)).GetComponent<Image>().fillAmount = (float) GameShop.ACC[GameShop.mCurCarSel] / 25f;
-          ((Component) this.mGameShop.transform.GetChild(4).GetChild(1).GetChild(0)).GetComponent<Image>().fillAmount = (float) GameShop.TOPSPD[GameShop.mCurCarSel] / 400f;
-          ((Component) this.mGameShop.transform.GetChild(4).GetChild(2).GetChild(0)).GetComponent<Image>().fillAmount = (float) GameShop.Hand[GameShop.mCurCarSel] / 1.5f;
-          ((Component) this.mGameShop.transform.GetChild(4).GetChild(3).GetChild(0)).GetComponent<Image>().fillAmount = (float) GameShop.Nitro[GameShop.mCurCarSel] / 0.18f;
-          ((Component) this.mGameShop.transform.GetChild(9)).gameObject.SetActive(GameShop.mCarPrize[GameShop.mCurCarSel] == 0 && this.mStartPlay == 1);
+          this.mGameShop.transform.GetChild(5).GetComponent<Text>().text = GameShop.CarName[GameShop.mCurCarSel];
+          this.mGameShop.transform.GetChild(6).gameObject.SetActive(GameShop.mCarPrize[GameShop.mCurCarSel] > 0);
+          this.mGameShop.transform.GetChild(6).GetChild(0).GetComponent<Text>().text = GameShop.mCarPrize[GameShop.mCurCarSel] + string.Empty;
+          this.mGameShop.transform.GetChild(7).gameObject.SetActive(GameShop.mCarPrize[GameShop.mCurCarSel] > 0);
+          this.mGameShop.transform.GetChild(8).gameObject.SetActive(GameShop.mCarPrize[GameShop.mCurCarSel] == 0 && this.mStartPlay == 0);
+          this.mGameShop.transform.GetChild(4).GetChild(0).GetChild(0).GetComponent<Image>().fillAmount = GameShop.ACC[GameShop.mCurCarSel] / 25f;
+          this.mGameShop.transform.GetChild(4).GetChild(1).GetChild(0).GetComponent<Image>().fillAmount = GameShop.TOPSPD[GameShop.mCurCarSel] / 400f;
+          this.mGameShop.transform.GetChild(4).GetChild(2).GetChild(0).GetComponent<Image>().fillAmount = GameShop.Hand[GameShop.mCurCarSel] / 1.5f;
+          this.mGameShop.transform.GetChild(4).GetChild(3).GetChild(0).GetComponent<Image>().fillAmount = GameShop.Nitro[GameShop.mCurCarSel] / 0.18f;
+          this.mGameShop.transform.GetChild(9).gameObject.SetActive(GameShop.mCarPrize[GameShop.mCurCarSel] == 0 && this.mStartPlay == 1);
           break;
         case GameUi.GameScr.PreviewScr:
-          ((Behaviour) ((Component) ((Component) this).transform.GetChild(3)).GetComponent<Image>()).enabled = GameUi.Scr != GameUi.GameScr.PreviewScr;
-          for (int index = 0; index < ((Component) this.transform.GetChild(3)).transform.childCount; ++index)
+          this.transform.GetChild(3).GetComponent<Image>().enabled = GameUi.Scr != GameUi.GameScr.PreviewScr;
+          for (int index = 0; index < this.transform.GetChild(3).childCount; ++index)
           {
             if (index != 0)
-              ((Component) this.transform.GetChild(3).GetChild(index)).gameObject.SetActive(GameUi.Scr != GameUi.GameScr.PreviewScr);
+              this.transform.GetChild(3).GetChild(index).gameObject.SetActive(GameUi.Scr != GameUi.GameScr.PreviewScr);
           }
           break;
         case GameUi.GameScr.GameModeScr:
-          ((Component) ((Component) this.mGameMode.transform.GetChild(1).GetChild(0)).transform).GetComponent<Text>().text = this.ModeName[GameShop.GameMode];
+          this.mGameMode.transform.GetChild(1).GetChild(0).GetComponent<Text>().text = this.ModeName[GameShop.GameMode];
           // The sprite is only reloaded when the track changes, which avoids a Resources.Load
           // every frame. For example, mTrackNo 2 gives "ui/Level2".
-          if (((Object) ((Component) ((Component) this.mGameMode.transform.GetChild(6)).transform).GetComponent<Image>().sprite).name != "Level" + this.mTrackNo)
-            ((Component) ((Component) this.mGameMode.transform.GetChild(6)).transform).GetComponent<Image>().sprite = Resources.Load<Sprite>("ui/Level" + this.mTrackNo);
+          if (this.mGameMode.transform.GetChild(6).GetComponent<Image>().sprite.name != "Level" + this.mTrackNo)
+            this.mGameMode.transform.GetChild(6).GetComponent<Image>().sprite = Resources.Load<Sprite>("ui/Level" + this.mTrackNo);
           break;
         case GameUi.GameScr.SettingScr:
           // The settings are copied from the sliders each frame while the settings screen is open,
           // so the volume changes take effect immediately.
-          GameUi.mSndVal = ((Component) this.mGameSetting.transform.GetChild(1).GetChild(1)).GetComponent<Slider>().value;
-          GameUi.mMusicVal = ((Component) this.mGameSetting.transform.GetChild(1).GetChild(3)).GetComponent<Slider>().value;
-          Color color1 = ((Component) this.mGameSetting.transform.GetChild(1).GetChild(6)).gameObject.GetComponent<Image>().color;
+          GameUi.mSndVal = this.mGameSetting.transform.GetChild(1).GetChild(1).GetComponent<Slider>().value;
+          GameUi.mMusicVal = this.mGameSetting.transform.GetChild(1).GetChild(3).GetComponent<Slider>().value;
+          Color color1 = this.mGameSetting.transform.GetChild(1).GetChild(6).gameObject.GetComponent<Image>().color;
           // The selected steering option is drawn opaque and the other at half alpha. mControl 0
           // selects child 6 and mControl 1 selects child 7.
           color1.a = GameShop.mControl == 0 ? 1f : 0.5f;
-          ((Component) this.mGameSetting.transform.GetChild(1).GetChild(6)).gameObject.GetComponent<Image>().color = color1;
-          Color color2 = ((Component) this.mGameSetting.transform.GetChild(1).GetChild(7)).gameObject.GetComponent<Image>().color;
+          this.mGameSetting.transform.GetChild(1).GetChild(6).gameObject.GetComponent<Image>().color = color1;
+          Color color2 = this.mGameSetting.transform.GetChild(1).GetChild(7).gameObject.GetComponent<Image>().color;
           color2.a = GameShop.mControl == 1 ? 1f : 0.5f;
-          ((Component) this.mGameSetting.transform.GetChild(1).GetChild(7)).gameObject.GetComponent<Image>().color = color2;
+          this.mGameSetting.transform.GetChild(1).GetChild(7).gameObject.GetComponent<Image>().color = color2;
           break;
       }
-      ((Component) ((Component) this).transform.GetChild(3)).gameObject.SetActive(GameUi.Scr != GameUi.GameScr.SettingScr);
-      ((Component) ((Component) this).transform.GetChild(3).GetChild(1).GetChild(0)).GetComponent<Text>().text = GameShop.mTotalCash + string.Empty;
-      ((Component) ((Component) this).transform.GetChild(3).GetChild(2).GetChild(0)).GetComponent<Text>().text = GameShop.GetTotalStar() + "/" + (object) (GameShop.LevStar.Length * 5);
+      this.transform.GetChild(3).gameObject.SetActive(GameUi.Scr != GameUi.GameScr.SettingScr);
+      this.transform.GetChild(3).GetChild(1).GetChild(0).GetComponent<Text>().text = GameShop.mTotalCash + string.Empty;
+      this.transform.GetChild(3).GetChild(2).GetChild(0).GetComponent<Text>().text = GameShop.GetTotalStar() + "/" + (GameShop.LevStar.Length * 5);
     }
 
     public void OnClick(string str)
@@ -180,9 +179,9 @@ public class GameUi : MonoBehaviour
       if (str == "Shop")
       {
         AdManager.Instance.ShowInterstitial();
-        ((Component) this.transform.GetChild(3).GetChild(0)).GetComponent<Image>().sprite = Resources.Load<Sprite>("UI/Back_Btn");
-        ((Component) this.mMainMenu.transform).GetComponent<Animator>().SetInteger("Motion", 1);
-        ((Component) this.mGameShop.transform).GetComponent<Animator>().SetInteger("Motion", 1);
+        this.transform.GetChild(3).GetChild(0).GetComponent<Image>().sprite = Resources.Load<Sprite>("UI/Back_Btn");
+        this.mMainMenu.transform.GetComponent<Animator>().SetInteger("Motion", 1);
+        this.mGameShop.transform.GetComponent<Animator>().SetInteger("Motion", 1);
         // The Motion values pair up. In this file a panel set to 1 or -1 on the way in is later
         // set to 2 or -2 on the way back.
         GameUi.Scr = GameUi.GameScr.ShopScr;
@@ -190,9 +189,9 @@ public class GameUi : MonoBehaviour
       if (str == "Next")
       {
         AdManager.Instance.ShowInterstitial();
-        ((Component) this.transform.GetChild(3).GetChild(0)).GetComponent<Image>().sprite = Resources.Load<Sprite>("UI/Back_Btn");
-        ((Component) this.mMainMenu.transform).GetComponent<Animator>().SetInteger("Motion", 1);
-        ((Component) this.mGameLev.transform).GetComponent<Animator>().SetInteger("Motion", 1);
+        this.transform.GetChild(3).GetChild(0).GetComponent<Image>().sprite = Resources.Load<Sprite>("UI/Back_Btn");
+        this.mMainMenu.transform.GetComponent<Animator>().SetInteger("Motion", 1);
+        this.mGameLev.transform.GetComponent<Animator>().SetInteger("Motion", 1);
         GameUi.Scr = GameUi.GameScr.LevlScr;
         // mStartPlay 1 marks the race-start flow. It changes which shop button Update shows for an
         // owned car.
@@ -200,9 +199,9 @@ public class GameUi : MonoBehaviour
       }
       if (str == "NextFromShop")
       {
-        ((Component) this.transform.GetChild(3).GetChild(0)).GetComponent<Image>().sprite = Resources.Load<Sprite>("UI/Back_Btn");
-        ((Component) this.mGameShop.transform).GetComponent<Animator>().SetInteger("Motion", -1);
-        ((Component) this.mGameLev.transform).GetComponent<Animator>().SetInteger("Motion", 1);
+        this.transform.GetChild(3).GetChild(0).GetComponent<Image>().sprite = Resources.Load<Sprite>("UI/Back_Btn");
+        this.mGameShop.transform.GetComponent<Animator>().SetInteger("Motion", -1);
+        this.mGameLev.transform.GetComponent<Animator>().SetInteger("Motion", 1);
         GameUi.Scr = GameUi.GameScr.LevlScr;
         // Leaving the shop this way selects the car currently on display.
         GameShop.mCarSel = GameShop.mCurCarSel;
@@ -213,23 +212,23 @@ public class GameUi : MonoBehaviour
         switch (GameUi.Scr)
         {
           case GameUi.GameScr.MenuScr:
-            ((Component) this.mMainMenu.transform).GetComponent<Animator>().SetInteger("Motion", 1);
+            this.mMainMenu.transform.GetComponent<Animator>().SetInteger("Motion", 1);
             break;
           case GameUi.GameScr.ShopScr:
-            ((Component) this.mGameShop.transform).GetComponent<Animator>().SetInteger("Motion", -1);
+            this.mGameShop.transform.GetComponent<Animator>().SetInteger("Motion", -1);
             break;
           case GameUi.GameScr.LevlScr:
-            ((Component) this.mGameLev.transform).GetComponent<Animator>().SetInteger("Motion", -1);
+            this.mGameLev.transform.GetComponent<Animator>().SetInteger("Motion", -1);
             break;
           case GameUi.GameScr.GameModeScr:
-            ((Component) this.mGameMode.transform).GetComponent<Animator>().SetInteger("Motion", -1);
+            this.mGameMode.transform.GetComponent<Animator>().SetInteger("Motion", -1);
             break;
         }
         // The previous screen is saved as its int value. BackSetting switches on these same
         // numbers, so the enum values must stay as they are.
         this.mPrevScr = (int) GameUi.Scr;
         GameUi.Scr = GameUi.GameScr.SettingScr;
-        ((Component) this.mGameSetting.transform).GetComponent<Animator>().SetInteger("Motion", 1);
+        this.mGameSetting.transform.GetComponent<Animator>().SetInteger("Motion", 1);
       }
       if (str == "BackSetting")
       {
@@ -238,22 +237,22 @@ public class GameUi : MonoBehaviour
           // 0, 1, 2 and 11 are the values of MenuScr, ShopScr, LevlScr and GameModeScr. They are
           // the only screens that the Setting branch animates away.
           case 0:
-            ((Component) this.mMainMenu.transform).GetComponent<Animator>().SetInteger("Motion", 2);
+            this.mMainMenu.transform.GetComponent<Animator>().SetInteger("Motion", 2);
             break;
           case 1:
-            ((Component) this.mGameShop.transform).GetComponent<Animator>().SetInteger("Motion", -2);
+            this.mGameShop.transform.GetComponent<Animator>().SetInteger("Motion", -2);
             break;
           case 2:
-            ((Component) this.mGameLev.transform).GetComponent<Animator>().SetInteger("Motion", -2);
+            this.mGameLev.transform.GetComponent<Animator>().SetInteger("Motion", -2);
             break;
           case 11:
-            ((Component) this.mGameMode.transform).GetComponent<Animator>().SetInteger("Motion", -2);
+            this.mGameMode.transform.GetComponent<Animator>().SetInteger("Motion", -2);
             break;
         }
         // The int is cast back to the enum. Any screen other than the four above is restored
         // without an animation.
         GameUi.Scr = (GameUi.GameScr) this.mPrevScr;
-        ((Component) this.mGameSetting.transform).GetComponent<Animator>().SetInteger("Motion", 2);
+        this.mGameSetting.transform.GetComponent<Animator>().SetInteger("Motion", 2);
       }
       if (str == "Back")
       {
@@ -261,10 +260,10 @@ public class GameUi : MonoBehaviour
         {
           case GameUi.GameScr.ShopScr:
             this.mStartPlay = 0;
-            ((Component) this.mMainMenu.transform).GetComponent<Animator>().SetInteger("Motion", 2);
-            ((Component) this.mGameShop.transform).GetComponent<Animator>().SetInteger("Motion", 2);
+            this.mMainMenu.transform.GetComponent<Animator>().SetInteger("Motion", 2);
+            this.mGameShop.transform.GetComponent<Animator>().SetInteger("Motion", 2);
             GameUi.Scr = GameUi.GameScr.MenuScr;
-            ((Component) this.transform.GetChild(3).GetChild(0)).GetComponent<Image>().sprite = Resources.Load<Sprite>("UI/Exit_Btn");
+            this.transform.GetChild(3).GetChild(0).GetComponent<Image>().sprite = Resources.Load<Sprite>("UI/Exit_Btn");
             // The shop display is reset to the owned selection, so a car that was browsed but not
             // bought is not left shown.
             this.ShopCars.GetComponent<GameShop>().SetCorrectCar();
@@ -272,50 +271,50 @@ public class GameUi : MonoBehaviour
           case GameUi.GameScr.LevlScr:
             this.mStartPlay = 0;
             GameUi.Scr = GameUi.GameScr.MenuScr;
-            ((Component) this.mGameLev.transform).GetComponent<Animator>().SetInteger("Motion", 2);
-            ((Component) this.mMainMenu.transform).GetComponent<Animator>().SetInteger("Motion", 2);
-            ((Component) this.transform.GetChild(3).GetChild(0)).GetComponent<Image>().sprite = Resources.Load<Sprite>("UI/Exit_Btn");
+            this.mGameLev.transform.GetComponent<Animator>().SetInteger("Motion", 2);
+            this.mMainMenu.transform.GetComponent<Animator>().SetInteger("Motion", 2);
+            this.transform.GetChild(3).GetChild(0).GetComponent<Image>().sprite = Resources.Load<Sprite>("UI/Exit_Btn");
             break;
           case GameUi.GameScr.PreviewScr:
-            ((Component) this.mGameShop.transform).GetComponent<Animator>().SetInteger("Motion", 1);
-            ((Component) Camera.main).GetComponent<TouchOrbit>().SetCamera();
+            this.mGameShop.transform.GetComponent<Animator>().SetInteger("Motion", 1);
+            Camera.main.GetComponent<TouchOrbit>().SetCamera();
             GameUi.Scr = GameUi.GameScr.ShopScr;
-            ((Component) this.transform.GetChild(3).GetChild(0)).GetComponent<Image>().sprite = Resources.Load<Sprite>("UI/Back_Btn");
-            ((Behaviour) ((Component) ((Component) this).transform.GetChild(3)).GetComponent<Image>()).enabled = GameUi.Scr != GameUi.GameScr.PreviewScr;
-            for (int index = 0; index < ((Component) this.transform.GetChild(3)).transform.childCount; ++index)
+            this.transform.GetChild(3).GetChild(0).GetComponent<Image>().sprite = Resources.Load<Sprite>("UI/Back_Btn");
+            this.transform.GetChild(3).GetComponent<Image>().enabled = GameUi.Scr != GameUi.GameScr.PreviewScr;
+            for (int index = 0; index < this.transform.GetChild(3).childCount; ++index)
             {
               if (index != 0)
-                ((Component) this.transform.GetChild(3).GetChild(index)).gameObject.SetActive(GameUi.Scr != GameUi.GameScr.PreviewScr);
+                this.transform.GetChild(3).GetChild(index).gameObject.SetActive(GameUi.Scr != GameUi.GameScr.PreviewScr);
             }
             break;
           case GameUi.GameScr.MenuScr:
             // Back on the main menu opens the exit prompt, the same as pressing Escape in Update.
             GameUi.Scr = GameUi.GameScr.ExitScr;
-            ((Component) this.mGameExit.transform).GetComponent<Animator>().SetInteger("Motion", 1);
-            ((Component) this.mMainMenu.transform).GetComponent<Animator>().SetInteger("Motion", 1);
+            this.mGameExit.transform.GetComponent<Animator>().SetInteger("Motion", 1);
+            this.mMainMenu.transform.GetComponent<Animator>().SetInteger("Motion", 1);
             break;
           case GameUi.GameScr.GameModeScr:
             this.mStartPlay = 0;
-            ((Component) this.mGameMode.transform).GetComponent<Animator>().SetInteger("Motion", 2);
-            ((Component) this.mGameLev.transform).GetComponent<Animator>().SetInteger("Motion", -2);
+            this.mGameMode.transform.GetComponent<Animator>().SetInteger("Motion", 2);
+            this.mGameLev.transform.GetComponent<Animator>().SetInteger("Motion", -2);
             GameUi.Scr = GameUi.GameScr.LevlScr;
             break;
         }
       }
       if (str == "Camera")
       {
-        ((Component) this.mGameShop.transform).GetComponent<Animator>().SetInteger("Motion", 2);
-        ((Component) this.transform.GetChild(3).GetChild(0)).GetComponent<Image>().sprite = Resources.Load<Sprite>("UI/Back_Btn");
+        this.mGameShop.transform.GetComponent<Animator>().SetInteger("Motion", 2);
+        this.transform.GetChild(3).GetChild(0).GetComponent<Image>().sprite = Resources.Load<Sprite>("UI/Back_Btn");
         GameUi.Scr = GameUi.GameScr.PreviewScr;
-        ((Component) Camera.main).GetComponent<TouchOrbit>().OnTouchCamera();
+        Camera.main.GetComponent<TouchOrbit>().OnTouchCamera();
       }
       if (str == "Restart")
       {
         AdManager.Instance.LoadInterstitial();
         AdManager.Instance.ShowBanner();
-        ((Component) this.transform.GetChild(1)).GetComponent<Animator>().SetInteger("Motion", 2);
-        ((Component) this.transform.GetChild(4)).GetComponent<GameLoading>().LoadLevel(SceneManager.GetActiveScene().name, 4);
-        ((Component) this.transform.GetChild(4)).GetComponent<Animator>().SetInteger("Motion", 1);
+        this.transform.GetChild(1).GetComponent<Animator>().SetInteger("Motion", 2);
+        this.transform.GetChild(4).GetComponent<GameLoading>().LoadLevel(SceneManager.GetActiveScene().name, 4);
+        this.transform.GetChild(4).GetComponent<Animator>().SetInteger("Motion", 1);
         // Time scale is restored here and in Resume and Quit Race, so the reloaded scene or the
         // resumed race does not stay frozen.
         Time.timeScale = 1f;
@@ -323,7 +322,7 @@ public class GameUi : MonoBehaviour
       if (str == "Resume")
       {
         AdManager.Instance.LoadInterstitial();
-        ((Component) this.transform.GetChild(1)).GetComponent<Animator>().SetInteger("Motion", 2);
+        this.transform.GetChild(1).GetComponent<Animator>().SetInteger("Motion", 2);
         GameUi.Scr = GameUi.GameScr.GamePlayScr;
         Time.timeScale = 1f;
       }
@@ -331,28 +330,28 @@ public class GameUi : MonoBehaviour
       {
         AdManager.Instance.LoadInterstitial();
         AdManager.Instance.ShowBanner();
-        ((Component) this.transform.GetChild(4)).GetComponent<GameLoading>().LoadLevel("Ui", 0);
-        ((Component) this.transform.GetChild(4)).GetComponent<Animator>().SetInteger("Motion", 1);
+        this.transform.GetChild(4).GetComponent<GameLoading>().LoadLevel("Ui", 0);
+        this.transform.GetChild(4).GetComponent<Animator>().SetInteger("Motion", 1);
         Time.timeScale = 1f;
       }
       if (str == "Comp Race")
       {
         // The interstitial is shown before the game-over panel is filled in by GameOver.Set.
         AdManager.Instance.ShowInterstitial();
-        ((Component) this.transform.GetChild(2)).GetComponent<Animator>().SetInteger("Motion", 1);
-        ((Component) this.transform.GetChild(2)).GetComponent<GameOver>().Set();
+        this.transform.GetChild(2).GetComponent<Animator>().SetInteger("Motion", 1);
+        this.transform.GetChild(2).GetComponent<GameOver>().Set();
         GameUi.Scr = GameUi.GameScr.OverScr;
       }
       if (str == "Retry")
       {
-        ((Component) this.transform.GetChild(4)).GetComponent<GameLoading>().LoadLevel(SceneManager.GetActiveScene().name, 4);
-        ((Component) this.transform.GetChild(4)).GetComponent<Animator>().SetInteger("Motion", 1);
+        this.transform.GetChild(4).GetComponent<GameLoading>().LoadLevel(SceneManager.GetActiveScene().name, 4);
+        this.transform.GetChild(4).GetComponent<Animator>().SetInteger("Motion", 1);
       }
       if (str == "NextFromOver")
       {
-        ((Component) this.transform.GetChild(2)).GetComponent<Animator>().SetInteger("Motion", 2);
-        ((Component) this.transform.GetChild(4)).GetComponent<GameLoading>().LoadLevel("Ui", 0);
-        ((Component) this.transform.GetChild(4)).GetComponent<Animator>().SetInteger("Motion", 1);
+        this.transform.GetChild(2).GetComponent<Animator>().SetInteger("Motion", 2);
+        this.transform.GetChild(4).GetComponent<GameLoading>().LoadLevel("Ui", 0);
+        this.transform.GetChild(4).GetComponent<Animator>().SetInteger("Motion", 1);
       }
       // A price of 0 means the car is already owned. In that case pressing Buy does nothing.
       if (str == "Buy" && GameShop.mCarPrize[GameShop.mCurCarSel] != 0)
@@ -369,21 +368,21 @@ public class GameUi : MonoBehaviour
         }
         else
         {
-          ((Component) this.mNotEnough.transform).GetComponent<Animator>().SetInteger("Motion", 1);
+          this.mNotEnough.transform.GetComponent<Animator>().SetInteger("Motion", 1);
           // When a reward video is ready, the dismiss button reads "No" and the watch button
           // (child 1) is shown. Otherwise only "Ok" is offered.
           if (AdManager.Instance.isLoadReward())
-            ((Component) this.mNotEnough.transform.GetChild(0).GetChild(2).GetChild(0)).GetComponent<Text>().text = "No";
+            this.mNotEnough.transform.GetChild(0).GetChild(2).GetChild(0).GetComponent<Text>().text = "No";
           else
-            ((Component) this.mNotEnough.transform.GetChild(0).GetChild(2).GetChild(0)).GetComponent<Text>().text = "Ok";
-          ((Component) this.mNotEnough.transform.GetChild(0).GetChild(1)).gameObject.SetActive(AdManager.Instance.isLoadReward());
+            this.mNotEnough.transform.GetChild(0).GetChild(2).GetChild(0).GetComponent<Text>().text = "Ok";
+          this.mNotEnough.transform.GetChild(0).GetChild(1).gameObject.SetActive(AdManager.Instance.isLoadReward());
         }
       }
       if (str == "No")
-        ((Component) this.mNotEnough.transform).GetComponent<Animator>().SetInteger("Motion", 2);
+        this.mNotEnough.transform.GetComponent<Animator>().SetInteger("Motion", 2);
       if (str == "Watch")
       {
-        ((Component) this.mNotEnough.transform).GetComponent<Animator>().SetInteger("Motion", 2);
+        this.mNotEnough.transform.GetComponent<Animator>().SetInteger("Motion", 2);
         AdManager.Instance.ShowRewardVideo();
       }
       if (str == "Rate")
@@ -393,13 +392,13 @@ public class GameUi : MonoBehaviour
       if (str == "ExitNo")
       {
         GameUi.Scr = GameUi.GameScr.MenuScr;
-        ((Component) this.mGameExit.transform).GetComponent<Animator>().SetInteger("Motion", 2);
-        ((Component) this.mMainMenu.transform).GetComponent<Animator>().SetInteger("Motion", 2);
+        this.mGameExit.transform.GetComponent<Animator>().SetInteger("Motion", 2);
+        this.mMainMenu.transform.GetComponent<Animator>().SetInteger("Motion", 2);
       }
       if (str == "NextFromMode")
       {
-        ((Component) this.mGameMode.transform).GetComponent<Animator>().SetInteger("Motion", -1);
-        ((Component) this.mGameShop.transform).GetComponent<Animator>().SetInteger("Motion", 1);
+        this.mGameMode.transform.GetComponent<Animator>().SetInteger("Motion", -1);
+        this.mGameShop.transform.GetComponent<Animator>().SetInteger("Motion", 1);
         this.mStartPlay = 1;
         GameUi.Scr = GameUi.GameScr.ShopScr;
       }
@@ -565,8 +564,8 @@ public class GameUi : MonoBehaviour
       }
       // The mode screen is animated in and the level list out. Back on GameModeScr reverses this.
       GameUi.Scr = GameUi.GameScr.GameModeScr;
-      ((Component) this.mGameMode.transform).GetComponent<Animator>().SetInteger("Motion", 1);
-      ((Component) this.mGameLev.transform).GetComponent<Animator>().SetInteger("Motion", -1);
+      this.mGameMode.transform.GetComponent<Animator>().SetInteger("Motion", 1);
+      this.mGameLev.transform.GetComponent<Animator>().SetInteger("Motion", -1);
     }
 
     public void OnclickLeftRight(int sel)
@@ -583,7 +582,7 @@ public class GameUi : MonoBehaviour
       this.StopBg();
       this.PlayClip(this.mClip_Play);
       AdManager.Instance.ShowBanner();
-      ((Component) this.mGameShop.transform).GetComponent<Animator>().SetInteger("Motion", -1);
+      this.mGameShop.transform.GetComponent<Animator>().SetInteger("Motion", -1);
       // isLevLoad blocks a second load request once a track is already loading. Start in the "Ui"
       // scene clears it again.
       if (GameUi.isLevLoad)
@@ -593,40 +592,40 @@ public class GameUi : MonoBehaviour
       switch (GameShop.mTrackName)
       {
         case 0:
-          ((Component) this.transform.GetChild(5)).GetComponent<GameLoading>().LoadLevel("Track0", 4);
-          ((Component) this.transform.GetChild(5)).GetComponent<Animator>().SetInteger("Motion", 1);
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track0", 4);
+          this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
         case 1:
-          ((Component) this.transform.GetChild(5)).GetComponent<GameLoading>().LoadLevel("Track1", 4);
-          ((Component) this.transform.GetChild(5)).GetComponent<Animator>().SetInteger("Motion", 1);
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track1", 4);
+          this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
         case 2:
-          ((Component) this.transform.GetChild(5)).GetComponent<GameLoading>().LoadLevel("Track2", 4);
-          ((Component) this.transform.GetChild(5)).GetComponent<Animator>().SetInteger("Motion", 1);
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track2", 4);
+          this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
         case 3:
-          ((Component) this.transform.GetChild(5)).GetComponent<GameLoading>().LoadLevel("Track3", 4);
-          ((Component) this.transform.GetChild(5)).GetComponent<Animator>().SetInteger("Motion", 1);
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track3", 4);
+          this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
         case 4:
-          ((Component) this.transform.GetChild(5)).GetComponent<GameLoading>().LoadLevel("Track4", 4);
-          ((Component) this.transform.GetChild(5)).GetComponent<Animator>().SetInteger("Motion", 1);
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track4", 4);
+          this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
         case 5:
-          ((Component) this.transform.GetChild(5)).GetComponent<GameLoading>().LoadLevel("Track5", 4);
-          ((Component) this.transform.GetChild(5)).GetComponent<Animator>().SetInteger("Motion", 1);
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track5", 4);
+          this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
         case 6:
-          ((Component) this.transform.GetChild(5)).GetComponent<GameLoading>().LoadLevel("Track6", 4);
-          ((Component) this.transform.GetChild(5)).GetComponent<Animator>().SetInteger("Motion", 1);
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track6", 4);
+          this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
         case 7:
-          ((Component) this.transform.GetChild(5)).GetComponent<GameLoading>().LoadLevel("Track7", 4);
-          ((Component) this.transform.GetChild(5)).GetComponent<Animator>().SetInteger("Motion", 1);
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track7", 4);
+          this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
         case 8:
-          ((Component) this.transform.GetChild(5)).GetComponent<GameLoading>().LoadLevel("Track8", 4);
-          ((Component) this.transform.GetChild(5)).GetComponent<Animator>().SetInteger("Motion", 1);
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track8", 4);
+          this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
       }
     }
@@ -640,7 +639,7 @@ public class GameUi : MonoBehaviour
 
     private void PlayBg()
     {
-      if (!((Object) this.mSrc_Bg != (Object) null))
+      if (this.mSrc_Bg == null)
         return;
       this.mSrc_Bg.volume = GameUi.mMusicVal;
       this.mSrc_Bg.clip = this.mClip_Bg;
@@ -656,7 +655,7 @@ public class GameUi : MonoBehaviour
 
     private void StopBg()
     {
-      if (!((Object) this.mSrc_Bg != (Object) null))
+      if (this.mSrc_Bg == null)
         return;
       this.mSrc_Bg.Stop();
       this.mSrc_Bg.loop = false;
@@ -696,9 +695,9 @@ public class GameUi : MonoBehaviour
       PauseScr = 7,
       CompScr = 8,
       EliminationScr = 9,
-      NotEnoughScr = 10, // 0x0000000A
-      GameModeScr = 11, // 0x0000000B
-      SettingScr = 12, // 0x0000000C
-      ExitScr = 13, // 0x0000000D
+      NotEnoughScr = 10,
+      GameModeScr = 11,
+      SettingScr = 12,
+      ExitScr = 13,
     }
   }
