@@ -108,9 +108,9 @@ public class GameController : MonoBehaviour
         mCanvas.transform.GetChild(0).GetChild(8).gameObject.SetActive(GameShop.GameMode == GameShop.Elimination);
         mCanvas.transform.GetChild(0).GetChild(9).gameObject.SetActive(GameShop.GameMode == GameShop.Elimination);
 
-        // Music stops while the loading bar on canvas child 4 is filling and the screen value is
-        // 0.
-        if (mCanvas.transform.GetChild(4).GetChild(2).GetComponent<Image>().fillAmount > 0 && GameUi.Scr == 0)
+        // Music stops while the loading bar on canvas child 4 is filling on the way back to the
+        // menu.
+        if (mCanvas.transform.GetChild(4).GetChild(2).GetComponent<Image>().fillAmount > 0 && GameUi.Scr == GameUi.GameScr.MenuScr)
         {
             BgStop();
         }

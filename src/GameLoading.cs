@@ -43,7 +43,7 @@ public class GameLoading : MonoBehaviour
             if(SceneManager.GetActiveScene().name == "GameLoad")
             {
                 Debug.Log("innnnnnnnnnnnn GameLoad       " + SceneManager.GetActiveScene().name);
-                LoadLevel("Ui", 0);
+                LoadLevel("Ui", (int)GameUi.GameScr.MenuScr);
             }
         }
     }

@@ -234,18 +234,17 @@ public class GameUi : MonoBehaviour
       {
         switch (this.mPrevScr)
         {
-          // 0, 1, 2 and 11 are the values of MenuScr, ShopScr, LevlScr and GameModeScr. They are
-          // the only screens that the Setting branch animates away.
-          case 0:
+          // These are the only screens that the Setting branch animates away.
+          case (int) GameUi.GameScr.MenuScr:
             this.mMainMenu.transform.GetComponent<Animator>().SetInteger("Motion", 2);
             break;
-          case 1:
+          case (int) GameUi.GameScr.ShopScr:
             this.mGameShop.transform.GetComponent<Animator>().SetInteger("Motion", -2);
             break;
-          case 2:
+          case (int) GameUi.GameScr.LevlScr:
             this.mGameLev.transform.GetComponent<Animator>().SetInteger("Motion", -2);
             break;
-          case 11:
+          case (int) GameUi.GameScr.GameModeScr:
             this.mGameMode.transform.GetComponent<Animator>().SetInteger("Motion", -2);
             break;
         }
@@ -313,7 +312,7 @@ public class GameUi : MonoBehaviour
         AdManager.Instance.LoadInterstitial();
         AdManager.Instance.ShowBanner();
         this.transform.GetChild(1).GetComponent<Animator>().SetInteger("Motion", 2);
-        this.transform.GetChild(4).GetComponent<GameLoading>().LoadLevel(SceneManager.GetActiveScene().name, 4);
+        this.transform.GetChild(4).GetComponent<GameLoading>().LoadLevel(SceneManager.GetActiveScene().name, (int) GameUi.GameScr.GameStartScr);
         this.transform.GetChild(4).GetComponent<Animator>().SetInteger("Motion", 1);
         // Time scale is restored here and in Resume and Quit Race, so the reloaded scene or the
         // resumed race does not stay frozen.
@@ -330,7 +329,7 @@ public class GameUi : MonoBehaviour
       {
         AdManager.Instance.LoadInterstitial();
         AdManager.Instance.ShowBanner();
-        this.transform.GetChild(4).GetComponent<GameLoading>().LoadLevel("Ui", 0);
+        this.transform.GetChild(4).GetComponent<GameLoading>().LoadLevel("Ui", (int) GameUi.GameScr.MenuScr);
         this.transform.GetChild(4).GetComponent<Animator>().SetInteger("Motion", 1);
         Time.timeScale = 1f;
       }
@@ -344,13 +343,13 @@ public class GameUi : MonoBehaviour
       }
       if (str == "Retry")
       {
-        this.transform.GetChild(4).GetComponent<GameLoading>().LoadLevel(SceneManager.GetActiveScene().name, 4);
+        this.transform.GetChild(4).GetComponent<GameLoading>().LoadLevel(SceneManager.GetActiveScene().name, (int) GameUi.GameScr.GameStartScr);
         this.transform.GetChild(4).GetComponent<Animator>().SetInteger("Motion", 1);
       }
       if (str == "NextFromOver")
       {
         this.transform.GetChild(2).GetComponent<Animator>().SetInteger("Motion", 2);
-        this.transform.GetChild(4).GetComponent<GameLoading>().LoadLevel("Ui", 0);
+        this.transform.GetChild(4).GetComponent<GameLoading>().LoadLevel("Ui", (int) GameUi.GameScr.MenuScr);
         this.transform.GetChild(4).GetComponent<Animator>().SetInteger("Motion", 1);
       }
       // A price of 0 means the car is already owned. In that case pressing Buy does nothing.
@@ -430,135 +429,135 @@ public class GameUi : MonoBehaviour
       switch (GameShop.mLevNo)
       {
         case 0:
-          GameShop.mTrackName = 2;
+          GameShop.mTrackName = GameShop.IceLand;
           GameShop.GameMode = GameShop.Classic;
           break;
         case 1:
-          GameShop.mTrackName = 0;
+          GameShop.mTrackName = GameShop.Desert;
           GameShop.GameMode = GameShop.Elimination;
           break;
         case 2:
-          GameShop.mTrackName = 2;
+          GameShop.mTrackName = GameShop.IceLand;
           GameShop.GameMode = GameShop.VS;
           break;
         case 3:
-          GameShop.mTrackName = 1;
+          GameShop.mTrackName = GameShop.DesertRev;
           GameShop.GameMode = GameShop.Elimination;
           break;
         case 4:
-          GameShop.mTrackName = 4;
+          GameShop.mTrackName = GameShop.HighWay;
           GameShop.GameMode = GameShop.Classic;
           break;
         case 5:
-          GameShop.mTrackName = 5;
+          GameShop.mTrackName = GameShop.HighWayRev;
           GameShop.GameMode = GameShop.VS;
           break;
         case 6:
-          GameShop.mTrackName = 0;
+          GameShop.mTrackName = GameShop.Desert;
           GameShop.GameMode = GameShop.Classic;
           break;
         case 7:
-          GameShop.mTrackName = 3;
+          GameShop.mTrackName = GameShop.IceLandRev;
           GameShop.GameMode = GameShop.Elimination;
           break;
         case 8:
-          GameShop.mTrackName = 7;
+          GameShop.mTrackName = GameShop.ExpressHighWayRev;
           GameShop.GameMode = GameShop.Classic;
           break;
         case 9:
-          GameShop.mTrackName = 0;
+          GameShop.mTrackName = GameShop.Desert;
           GameShop.GameMode = GameShop.VS;
           break;
         case 10:
-          GameShop.mTrackName = 8;
+          GameShop.mTrackName = GameShop.DreamCity;
           GameShop.GameMode = GameShop.Elimination;
           break;
         case 11:
-          GameShop.mTrackName = 6;
+          GameShop.mTrackName = GameShop.ExpressHighWay;
           GameShop.GameMode = GameShop.Classic;
           break;
         case 12:
-          GameShop.mTrackName = 4;
+          GameShop.mTrackName = GameShop.HighWay;
           GameShop.GameMode = GameShop.Elimination;
           break;
         case 13:
-          GameShop.mTrackName = 3;
+          GameShop.mTrackName = GameShop.IceLandRev;
           GameShop.GameMode = GameShop.VS;
           break;
         case 14:
-          GameShop.mTrackName = 5;
+          GameShop.mTrackName = GameShop.HighWayRev;
           GameShop.GameMode = GameShop.Classic;
           break;
         case 15:
-          GameShop.mTrackName = 6;
+          GameShop.mTrackName = GameShop.ExpressHighWay;
           GameShop.GameMode = GameShop.Elimination;
           break;
         case 16:
-          GameShop.mTrackName = 1;
+          GameShop.mTrackName = GameShop.DesertRev;
           GameShop.GameMode = GameShop.VS;
           break;
         case 17:
-          GameShop.mTrackName = 3;
+          GameShop.mTrackName = GameShop.IceLandRev;
           GameShop.GameMode = GameShop.Classic;
           break;
         case 18:
-          GameShop.mTrackName = 7;
+          GameShop.mTrackName = GameShop.ExpressHighWayRev;
           GameShop.GameMode = GameShop.VS;
           break;
         case 19:
-          GameShop.mTrackName = 1;
+          GameShop.mTrackName = GameShop.DesertRev;
           GameShop.GameMode = GameShop.Classic;
           break;
         case 20:
-          GameShop.mTrackName = 4;
+          GameShop.mTrackName = GameShop.HighWay;
           GameShop.GameMode = GameShop.VS;
           break;
         case 21:
-          GameShop.mTrackName = 2;
+          GameShop.mTrackName = GameShop.IceLand;
           GameShop.GameMode = GameShop.Elimination;
           break;
         case 22:
-          GameShop.mTrackName = 6;
+          GameShop.mTrackName = GameShop.ExpressHighWay;
           GameShop.GameMode = GameShop.VS;
           break;
         case 23:
-          GameShop.mTrackName = 5;
+          GameShop.mTrackName = GameShop.HighWayRev;
           GameShop.GameMode = GameShop.Elimination;
           break;
         case 24:
-          GameShop.mTrackName = 8;
+          GameShop.mTrackName = GameShop.DreamCity;
           GameShop.GameMode = GameShop.VS;
           break;
         case 25:
-          GameShop.mTrackName = 7;
+          GameShop.mTrackName = GameShop.ExpressHighWayRev;
           GameShop.GameMode = GameShop.Elimination;
           break;
         case 26:
-          GameShop.mTrackName = 8;
+          GameShop.mTrackName = GameShop.DreamCity;
           GameShop.GameMode = GameShop.Classic;
           break;
       }
-      // Two track scenes share one preview image. For example, tracks 4 and 5 both use
-      // "ui/Level2", and track 8 alone uses "ui/Level4".
+      // A track and its reverse share one preview image. For example, HighWay and HighWayRev
+      // both use "ui/Level2", and DreamCity alone uses "ui/Level4".
       switch (GameShop.mTrackName)
       {
-        case 0:
-        case 1:
+        case GameShop.Desert:
+        case GameShop.DesertRev:
           this.mTrackNo = 0;
           break;
-        case 2:
-        case 3:
+        case GameShop.IceLand:
+        case GameShop.IceLandRev:
           this.mTrackNo = 1;
           break;
-        case 4:
-        case 5:
+        case GameShop.HighWay:
+        case GameShop.HighWayRev:
           this.mTrackNo = 2;
           break;
-        case 6:
-        case 7:
+        case GameShop.ExpressHighWay:
+        case GameShop.ExpressHighWayRev:
           this.mTrackNo = 3;
           break;
-        case 8:
+        case GameShop.DreamCity:
           this.mTrackNo = 4;
           break;
       }
@@ -591,40 +590,40 @@ public class GameUi : MonoBehaviour
       // nothing.
       switch (GameShop.mTrackName)
       {
-        case 0:
-          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track0", 4);
+        case GameShop.Desert:
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track0", (int) GameUi.GameScr.GameStartScr);
           this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
-        case 1:
-          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track1", 4);
+        case GameShop.DesertRev:
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track1", (int) GameUi.GameScr.GameStartScr);
           this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
-        case 2:
-          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track2", 4);
+        case GameShop.IceLand:
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track2", (int) GameUi.GameScr.GameStartScr);
           this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
-        case 3:
-          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track3", 4);
+        case GameShop.IceLandRev:
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track3", (int) GameUi.GameScr.GameStartScr);
           this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
-        case 4:
-          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track4", 4);
+        case GameShop.HighWay:
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track4", (int) GameUi.GameScr.GameStartScr);
           this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
-        case 5:
-          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track5", 4);
+        case GameShop.HighWayRev:
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track5", (int) GameUi.GameScr.GameStartScr);
           this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
-        case 6:
-          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track6", 4);
+        case GameShop.ExpressHighWay:
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track6", (int) GameUi.GameScr.GameStartScr);
           this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
-        case 7:
-          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track7", 4);
+        case GameShop.ExpressHighWayRev:
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track7", (int) GameUi.GameScr.GameStartScr);
           this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
-        case 8:
-          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track8", 4);
+        case GameShop.DreamCity:
+          this.transform.GetChild(5).GetComponent<GameLoading>().LoadLevel("Track8", (int) GameUi.GameScr.GameStartScr);
           this.transform.GetChild(5).GetComponent<Animator>().SetInteger("Motion", 1);
           break;
       }
