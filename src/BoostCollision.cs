@@ -25,8 +25,8 @@ public class BoostCollision : MonoBehaviour {
         {
             col.transform.root.GetComponent<GameController>().PlayClip("boostcollect");
             col.transform.parent.parent.GetComponent<CarUserControl>().boostVal += 0.2f + GameShop.Nitro[GameShop.mCarSel];
-            mBoostParticleClone = Instantiate(mBoostParticle, new Vector3(col.transform.position.x, col.transform.position.y + 2, col.transform.position.z), Quaternion.Euler(0, 90, 0)) as GameObject;
-            mBoostParticleClone.transform.SetParent(col.transform.parent.parent.transform);
+            mBoostParticleClone = Instantiate(mBoostParticle, new Vector3(col.transform.position.x, col.transform.position.y + 2, col.transform.position.z), Quaternion.Euler(0, 90, 0));
+            mBoostParticleClone.transform.SetParent(col.transform.parent.parent);
             DestroyObject(mBoostParticleClone, 3);
             isCollide = true;
             GetComponentInParent<CreateBoost>().WakeUp(transform.GetSiblingIndex());

@@ -16,7 +16,7 @@ public class ControlText : MonoBehaviour
         if (mType == 0)
         {
             // Type 0 shows for the first 30 seconds only.
-            transform.gameObject.GetComponent<MeshRenderer>().enabled = time < 30 ? true : false;
+            transform.gameObject.GetComponent<MeshRenderer>().enabled = time < 30;
             if (time < 30)
             {
                 time += Time.deltaTime;
@@ -26,7 +26,7 @@ public class ControlText : MonoBehaviour
         {
             // Other types appear after 50 seconds, since time runs at double rate, and stay hidden
             // in elimination mode.
-            transform.gameObject.GetComponent<MeshRenderer>().enabled = (time > 100 &&! (GameShop.GameMode == GameShop.Elimination)) ? true : false;
+            transform.gameObject.GetComponent<MeshRenderer>().enabled = time > 100 &&! (GameShop.GameMode == GameShop.Elimination);
             time += Time.deltaTime * 2;
         }
     }

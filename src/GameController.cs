@@ -61,7 +61,7 @@ public class GameController : MonoBehaviour
         }
 
         mPlayer = transform.GetChild(GameShop.mCarSel).gameObject;
-        mPlayer.gameObject.SetActive(true);
+        mPlayer.SetActive(true);
 
         // VS is a one-on-one race; every other mode ranks five cars, and Dist is sized to that
         // count.
@@ -142,8 +142,7 @@ public class GameController : MonoBehaviour
                     isOnce = true;
                 }
                 mTime = Mathf.Abs(mEliminationTime - (int)Time.time);
-                string x = (mTime % 60).ToString("f1");
-                mCanvas.transform.GetChild(0).GetChild(8).GetChild(0).GetComponent<Text>().text = x;
+                mCanvas.transform.GetChild(0).GetChild(8).GetChild(0).GetComponent<Text>().text = (mTime % 60).ToString("f1");
 
                 // The beep starts in the last 11 seconds; PlayClip only restarts it when that
                 // source is idle.

@@ -70,8 +70,7 @@ public class GameOver : MonoBehaviour
             {
                 // Elimination results show fixed times of 125 seconds minus about 25 per place,
                 // e.g. 100.01 seconds for second.
-                float x = 125F - (i * 25f + i * .01f);
-                mTimeArray[i] = x;
+                mTimeArray[i] = 125F - (i * 25f + i * .01f);
                 if (i + 1 == mPlayer.GetComponent<CarUserControl>().mPlrRank)
                     mRankArray[i] = mPlayer.GetComponent<CarUserControl>().mPlrRank;
                 else
