@@ -58,7 +58,7 @@ public class CarAIControl : MonoBehaviour
     [SerializeField] private int currentLap;
     private bool isShadow = true;
 
-    private bool isTakker;
+    private bool isCarContact;
     public bool isRaceComp;
 
     private CarController m_CarController; // Reference to actual car controller we are controlling
@@ -89,7 +89,7 @@ public class CarAIControl : MonoBehaviour
         mTracker = GetComponent<WaypointFollow>();
         // This script depends on the child order of the car: 8 is the target, 5 the boost effect,
         // 7 the shadow, 9 the rank label and the last child is lifted 50 units.
-        m_Target = transform.GetChild(8).transform;
+        m_Target = transform.GetChild(8);
         // get the car controller reference
         m_CarController = GetComponent<CarController>();
 
@@ -97,7 +97,7 @@ public class CarAIControl : MonoBehaviour
         m_RandomAcc = UnityEngine.Random.value * 100;
         m_Rigidbody = GetComponent<Rigidbody>();
         currentLap = 0;
-        BoostEffectObj = gameObject.transform.GetChild(5).gameObject;
+        BoostEffectObj = transform.GetChild(5).gameObject;
         BoostEffect(false);
         SetTarget(m_Target);
         isRaceComp = false;
@@ -111,7 +111,7 @@ public class CarAIControl : MonoBehaviour
         mBoostVal = 1;
         mBoostPower = 15.0f;
         mBoostTime = 8f;
-        m_Target = transform.GetChild(8).transform;
+        m_Target = transform.GetChild(8);
         transform.GetChild(transform.childCount - 1).localPosition = new Vector3(0, 50, 0);
         mPerfectTime = 0f;
         isShadow = true;
@@ -251,9 +251,9 @@ public class CarAIControl : MonoBehaviour
                 if (Time.time < m_AvoidOtherCarTime)
                 {
                     // slow down if necessary (if we were behind the other car when collision occured)
-                    if (isTakker)
+                    if (isCarContact)
                     {
-                        // isTakker is true only during contact with another AI car. The slowdown
+                        // isCarContact is true only during contact with another AI car. The slowdown
                         // is 0.5 when that car is ahead and 1 when it is behind.
                         desiredSpeed *= m_AvoidOtherCarSlowdown;
                     }
@@ -498,7 +498,7 @@ public class CarAIControl : MonoBehaviour
             var otherAI = col.rigidbody.GetComponent<CarAIControl>();
             if (otherAI != null)
             {
-                isTakker = true;
+                isCarContact = true;
                 // we'll take evasive action for 1 second
                 m_AvoidOtherCarTime = Time.time + 1;
 
@@ -522,7 +522,7 @@ public class CarAIControl : MonoBehaviour
                 mPerfectTime = 0;
             }
             // Player contact needs the Collider tag and a root named Player, and CarUserControl
-            // must be on the colliding rigidbody. This branch does not set isTakker.
+            // must be on the colliding rigidbody. This branch does not set isCarContact.
             if (col.gameObject.tag == "Collider")
             {
                 if (col.gameObject.transform.root.name == "Player")
@@ -556,11 +556,11 @@ public class CarAIControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Ending any contact clears isTakker, even while another car is still touching.
+    /// Ending any contact clears isCarContact, even while another car is still touching.
     /// </summary>
     private void OnCollisionExit(Collision col)
     {
-        isTakker = false;
+        isCarContact = false;
     }
 
     /// <summary>
@@ -698,7 +698,7 @@ public class CarAIControl : MonoBehaviour
     /// × 0.02 = 128. Speeds below 70, including zero, give no force. Action types outside 0 to 3
     /// apply nothing but still clear jump and the boost.
     /// </summary>
-    IEnumerator ApplyJumpForce(float mSteer)
+    IEnumerator ApplyJumpForce(float steer)
     {
         if (jump && !isSky)
         {
@@ -711,17 +711,17 @@ public class CarAIControl : MonoBehaviour
             switch (mActionType)
             {
                 case 0:
-                    GetComponent<Rigidbody>().AddRelativeForce(new Vector3(power * mSteer * 2, power * 0.7f, power * 0.9f), ForceMode.VelocityChange);
+                    GetComponent<Rigidbody>().AddRelativeForce(new Vector3(power * steer * 2, power * 0.7f, power * 0.9f), ForceMode.VelocityChange);
                     break;
                 case 1:
-                    GetComponent<Rigidbody>().AddRelativeForce(new Vector3(power * mSteer * 2, power * 0.3f, power * 0.5f), ForceMode.VelocityChange);
+                    GetComponent<Rigidbody>().AddRelativeForce(new Vector3(power * steer * 2, power * 0.3f, power * 0.5f), ForceMode.VelocityChange);
                     break;
                 case 2:
-                    GetComponent<Rigidbody>().AddRelativeForce(new Vector3(power * mSteer * 2, power * 2.0f, power * 1.5f), ForceMode.VelocityChange);
+                    GetComponent<Rigidbody>().AddRelativeForce(new Vector3(power * steer * 2, power * 2.0f, power * 1.5f), ForceMode.VelocityChange);
                  GetComponent<Rigidbody>().AddRelativeTorque(new Vector3(0, 0, 500 * Time.deltaTime * 100), ForceMode.VelocityChange);
                     break;
                 case 3:
-                    GetComponent<Rigidbody>().AddRelativeForce(new Vector3(power * mSteer, power * 2.0f, power * 1.5f), ForceMode.VelocityChange);
+                    GetComponent<Rigidbody>().AddRelativeForce(new Vector3(power * steer, power * 2.0f, power * 1.5f), ForceMode.VelocityChange);
                     GetComponent<Rigidbody>().AddRelativeTorque(new Vector3(0, 0, -500 * Time.deltaTime * 100), ForceMode.VelocityChange);
                     break;
             }

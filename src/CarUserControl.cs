@@ -40,7 +40,7 @@ public class CarUserControl : MonoBehaviour
     private float mResetCnt = 0;
     private Vector3 velocity;
     private float dir;
-    private float mDriftime;
+    private float mDriftTime;
     private int mDriftCnt;
     public int mActionType;
     void Awake()
@@ -60,9 +60,9 @@ public class CarUserControl : MonoBehaviour
         boostVal = 0.2f;
         mSlowMotion = 0;
         mCanvas = GameObject.Find("GameCanvas");
-        mFireWork = gameObject.transform.GetChild(7).gameObject;
+        mFireWork = transform.GetChild(7).gameObject;
         mFireWork.SetActive(false);
-        BoostEffectObj = gameObject.transform.GetChild(5).gameObject;
+        BoostEffectObj = transform.GetChild(5).gameObject;
         BoostEffect(false);
         mTotalLap = 1;
         FlipCnt = 0;
@@ -151,7 +151,7 @@ public class CarUserControl : MonoBehaviour
                 StartCoroutine(Boost());
                 StartCoroutine(ApplyJumpForce());
 
-                StartCoroutine(ApplyCoolisionForce());
+                StartCoroutine(ApplyCollisionForce());
             }
         }
         if (GameUi.Scr == GameUi.GameScr.CompScr || GameUi.Scr == GameUi.GameScr.OverScr)
@@ -197,7 +197,7 @@ public class CarUserControl : MonoBehaviour
                         if (Input.mousePosition.y > Screen.height * 0.2f)
                         {
                             mCanvas.transform.GetChild(0).GetChild(1).GetComponent<Image>().enabled = true;
-                            mCanvas.transform.GetChild(0).GetChild(1).gameObject.transform.position = Input.mousePosition;
+                            mCanvas.transform.GetChild(0).GetChild(1).position = Input.mousePosition;
                             Brake(-1);
                         }
                     }
@@ -209,7 +209,7 @@ public class CarUserControl : MonoBehaviour
                         if (Input.mousePosition.y > Screen.height * 0.2f)
                         {
                             mCanvas.transform.GetChild(0).GetChild(11).GetComponent<Image>().enabled = true;
-                            mCanvas.transform.GetChild(0).GetChild(11).gameObject.transform.position = Input.mousePosition;
+                            mCanvas.transform.GetChild(0).GetChild(11).position = Input.mousePosition;
                             // Boost can only toggle while the meter has charge; turning boost on
                             // always cancels a drift.
                             if (boostVal > 0f)
@@ -252,10 +252,9 @@ public class CarUserControl : MonoBehaviour
             mCanvas.transform.GetChild(0).GetChild(7).GetChild(0).GetComponent<Image>().fillAmount = boostVal;
             ResetCar();
             WrongDir();
-            float t = Time.time - StartTime;
             mPlayerTime = Time.time - StartTime;
-            string minutes = ((int)t / 60).ToString();
-            string seconds = (t % 60).ToString("f2");
+            string minutes = ((int)mPlayerTime / 60).ToString();
+            string seconds = (mPlayerTime % 60).ToString("f2");
             plrspd = m_Car.CurrentSpeed;
             mCanvas.transform.GetChild(0).GetChild(3).GetChild(0).GetComponent<Text>().text = "Pos " + mPlrRank + "/" + transform.GetComponentInParent<GameController>().mTotalPlayer;
             mCanvas.transform.GetChild(0).GetChild(4).GetChild(0).GetComponent<Text>().text = plrspd.ToString("f1") + " km";
@@ -459,7 +458,7 @@ public class CarUserControl : MonoBehaviour
                 mCanvas.transform.GetChild(0).GetChild(2).GetComponent<Text>().text = "Wrong Direction";
                 // The warning text blinks: counter1 advances every 5 frames and the text shows
                 // only when counter1 is a multiple of 5, with the sound on each step.
-                mCanvas.transform.GetChild(0).GetChild(2).GetComponent<Text>().enabled = counter1 % 5 == 0 ? true : false;
+                mCanvas.transform.GetChild(0).GetChild(2).GetComponent<Text>().enabled = counter1 % 5 == 0;
                 counter++;
                 if (counter % 5 == 0)
                 {
@@ -469,7 +468,7 @@ public class CarUserControl : MonoBehaviour
             }
             else
             {
-                mCanvas.transform.GetChild(0).transform.GetChild(2).GetComponent<Text>().enabled = false;
+                mCanvas.transform.GetChild(0).GetChild(2).GetComponent<Text>().enabled = false;
                 mWrongDirGo = 0;
             }
         }
@@ -552,17 +551,17 @@ public class CarUserControl : MonoBehaviour
     }
     void AutoMove()
     {
-        float rnd = 100;
-        m_Car.m_Topspeed = rnd;
+        float desiredSpeed = 100;
+        m_Car.m_Topspeed = desiredSpeed;
         Vector3 tmp = mTracker.target.position;
         // Perlin noise shifts the target up to 2 units sideways so the car weaves a little.
         tmp += mTracker.target.right * (Mathf.PerlinNoise(Time.time * 0.1f, 1f) * 2f - 1f) * 2f;
-        float acceleration = rnd >= m_Car.CurrentSpeed ? 1f : -1f;
-        float accel = Mathf.Clamp(rnd * acceleration, -1f, 1f);
+        float acceleration = desiredSpeed >= m_Car.CurrentSpeed ? 1f : -1f;
+        float accel = Mathf.Clamp(desiredSpeed * acceleration, -1f, 1f);
         accel *= 0.9f + Mathf.PerlinNoise(Time.time * 0.1f, 100f) * 0.1f;
         Vector3 localTarget = transform.InverseTransformPoint(tmp);
         float targetAngle = Mathf.Atan2(localTarget.x, localTarget.z) * Mathf.Rad2Deg;
-        float steer = Mathf.Clamp(targetAngle * 0.01f, -1f, 1f) * Mathf.Sign(rnd);
+        float steer = Mathf.Clamp(targetAngle * 0.01f, -1f, 1f) * Mathf.Sign(desiredSpeed);
         m_Car.Move(steer, 0, 0, 0);
         plrspd = m_Car.CurrentSpeed;
         ResetCar();
@@ -586,12 +585,12 @@ public class CarUserControl : MonoBehaviour
             else
             {
                 dir = 0;
-                mDriftime += Time.deltaTime * 2;
+                mDriftTime += Time.deltaTime * 2;
                 // With steering near centre the drift wears off after a second.
-                if (mDriftime > 2)
+                if (mDriftTime > 2)
                 {
                     isDrift = false;
-                    mDriftime = 0;
+                    mDriftTime = 0;
                 }
             }
             Rigidbody myBody = transform.GetComponent<Rigidbody>();
@@ -607,7 +606,7 @@ public class CarUserControl : MonoBehaviour
             mDriftCnt++;
         }
     }
-    IEnumerator ApplyCoolisionForce()
+    IEnumerator ApplyCollisionForce()
     {
         if (colval == 1)
         {

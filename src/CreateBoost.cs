@@ -21,8 +21,8 @@ public class CreateBoost : MonoBehaviour
         int incre = mPoints.childCount / 8;
         // Track5 starts spawning further along the waypoint list than other tracks; the last ten
         // waypoints never get a boost.
-        int incre2 = (SceneManager.GetActiveScene().name == "Track5") ? 6 : 3;
-        for (int i = incre2; i < mPoints.childCount - 10; i += incre)
+        int firstPoint = (SceneManager.GetActiveScene().name == "Track5") ? 6 : 3;
+        for (int i = firstPoint; i < mPoints.childCount - 10; i += incre)
         {
             Cnt++;
         }
@@ -33,25 +33,25 @@ public class CreateBoost : MonoBehaviour
 
         Cnt = 0;
 
-        for (int i = incre2; i < mPoints.childCount - 10; i += incre)
+        for (int i = firstPoint; i < mPoints.childCount - 10; i += incre)
         {
             // Each centre pickup sits 2 units along x and 1 unit above its waypoint, and takes
             // that waypoint's rotation.
             Vector3 tmpPos = new Vector3(mPoints.GetChild(i).position.x + 2F, mPoints.GetChild(i).position.y + 1F, mPoints.GetChild(i).position.z);
             mBoostObjClone[Cnt] = Instantiate(mBoostObj, tmpPos, Quaternion.identity);
-            mBoostObjClone[Cnt].transform.localEulerAngles = mPoints.GetChild(i).transform.localEulerAngles;
+            mBoostObjClone[Cnt].transform.localEulerAngles = mPoints.GetChild(i).localEulerAngles;
             mBoostObjClone[Cnt].transform.SetParent(this.transform);
             mBoostObjClone[Cnt].transform.name = "Boost" + Cnt;
 
             // Left and right pickups are offset 10 units along the centre clone's right axis, so
             // the centre clone must be rotated first.
             mBoostObjLeft[Cnt] = Instantiate(mBoostObj, tmpPos - mBoostObjClone[Cnt].transform.right * 10F, Quaternion.identity);
-            mBoostObjLeft[Cnt].transform.localEulerAngles = mPoints.GetChild(i).transform.localEulerAngles;
+            mBoostObjLeft[Cnt].transform.localEulerAngles = mPoints.GetChild(i).localEulerAngles;
             mBoostObjLeft[Cnt].transform.SetParent(this.transform);
             mBoostObjLeft[Cnt].transform.name = "BoostLeft" + Cnt;
 
             mBoostObjRight[Cnt] = Instantiate(mBoostObj, tmpPos + mBoostObjClone[Cnt].transform.right * 10F, Quaternion.identity);
-            mBoostObjRight[Cnt].transform.localEulerAngles = mPoints.GetChild(i).transform.localEulerAngles;
+            mBoostObjRight[Cnt].transform.localEulerAngles = mPoints.GetChild(i).localEulerAngles;
             mBoostObjRight[Cnt].transform.SetParent(this.transform);
             mBoostObjRight[Cnt].transform.name = "BoostRight" + Cnt;
             Cnt++;

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class GameLoading : MonoBehaviour
 {
     private int progress;
-    private AsyncOperation asysc;
+    private AsyncOperation asyncLoad;
 
     private int cnt;
     private int cnt1;
@@ -88,10 +88,10 @@ public class GameLoading : MonoBehaviour
 
     IEnumerator ShowLoadScreen(string _LevName)
     {
-        asysc = SceneManager.LoadSceneAsync(_LevName);
+        asyncLoad = SceneManager.LoadSceneAsync(_LevName);
         // The scene stays hidden until the simulated progress reaches 100, so the bar always runs
         // for at least one second plus about 60 to 90 steps of 0.1 seconds.
-        asysc.allowSceneActivation = false;
+        asyncLoad.allowSceneActivation = false;
         yield return new WaitForSeconds(1F);
         while (!isLoad)
         {
@@ -104,7 +104,7 @@ public class GameLoading : MonoBehaviour
 
             if (progress >= 100)
             {
-                asysc.allowSceneActivation = true;
+                asyncLoad.allowSceneActivation = true;
                 AdManager.Instance.HideBanner();
                 isLoad = true;
             }

@@ -11,9 +11,9 @@ public class carcamera : MonoBehaviour{
 	public float rotationDamping;
 	public float heightDamping = 10;
 	public float zoomratio = 0.2f;
-	float deafaultFOV = 60f;
+	float defaultFOV = 60f;
 	
-	Vector3 rotationVactor;
+	Vector3 rotationVector;
 	Rigidbody rb;
     int mTargetFrameRate = 60;
 	Camera mCamera ;
@@ -34,13 +34,13 @@ public class carcamera : MonoBehaviour{
 	float CurrentAngleZ;
 	float Ang;
 	void Awake(){
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 	}
 	void Start(){
 		// Replaces the assigned transform with its child at index GameShop.mCarSel, so the
 		// inspector reference must be the parent holding every car, and this must run only once.
-		car = car.GetChild(GameShop.mCarSel).transform;
+		car = car.GetChild(GameShop.mCarSel);
 		QualitySettings.vSyncCount = 0;
 		rb = car.GetComponent<Rigidbody>();
 		mCamera = GetComponent<Camera>();
@@ -51,7 +51,7 @@ public class carcamera : MonoBehaviour{
 		heightDamping = 10f;
 		zoomratio=0.3f;
 		CameraAng = 5.0f;
-		MiniCamera = GameObject.Find("MiniCamera").gameObject;
+		MiniCamera = GameObject.Find("MiniCamera");
 	}
     //유저가 시점 변경시
     public void ChangeAng(int sel){
@@ -73,7 +73,7 @@ public class carcamera : MonoBehaviour{
 			float speed = car.GetComponent<Rigidbody>().velocity.magnitude;
 		
 			float currentAngle = car.eulerAngles.y ;
-			float CurrentAngleZ = car.eulerAngles.x;
+			float wantedAngleX = car.eulerAngles.x;
 			float smoothedAngleZ =  car.eulerAngles.z;
 			
 			
@@ -81,7 +81,7 @@ public class carcamera : MonoBehaviour{
 			
 			rotationDamping =5;
 			CurrentAngleY = Mathf.LerpAngle(transform.eulerAngles.y, currentAngle, rotationDamping * Time.deltaTime);
-			CurrentAngleX = Mathf.LerpAngle(CurrentAngleX, CurrentAngleZ,rotationDamping*2f *Time.deltaTime);
+			CurrentAngleX = Mathf.LerpAngle(CurrentAngleX, wantedAngleX,rotationDamping*2f *Time.deltaTime);
 						
 			if(CarUserControl.isSky)distance = Mathf.Lerp(distance, jumpDist, Time.deltaTime*5);
 			else distance = Mathf.Lerp(distance, dist[no], Time.deltaTime*5);
@@ -149,19 +149,19 @@ public class carcamera : MonoBehaviour{
 		float speed = rb.velocity.magnitude;
 		Vector3 localVelocity = car.transform.InverseTransformDirection(rb.velocity);
 		
-		rotationVactor.x = car.eulerAngles.x;
+		rotationVector.x = car.eulerAngles.x;
 		
 		if (localVelocity.z < -1.5)
 		{
-			rotationVactor.y = car.eulerAngles.y + 180;
+			rotationVector.y = car.eulerAngles.y + 180;
 		}else{
-			rotationVactor.y = car.eulerAngles.y;
+			rotationVector.y = car.eulerAngles.y;
 		}
 		
 			if(CarUserControl.isBoost||CarUserControl.isSky||CarUserControl.isDrift) zoomratio =Mathf.Lerp(zoomratio, 0.3f, Time.deltaTime); 
 			else zoomratio=Mathf.Lerp(zoomratio,0,Time.deltaTime);
 			// Example: at 50 m/s with zoomratio 0.3, FOV is 60 + 15 = 75; without boost, jump or
 			// drift, zoomratio decays toward 0 and FOV returns toward 60.
-			mCamera.fieldOfView =  deafaultFOV + speed*zoomratio;
+			mCamera.fieldOfView =  defaultFOV + speed*zoomratio;
 	}
 }
