@@ -175,10 +175,10 @@ public class GameShop : MonoBehaviour {
 	public static  int   mControl = 0;
 
 	// Track//////////////////////////////////
-	public static  int    mTrackName  = 0;
+	public static  int    mTrackName  = Desert;
 
 	// Game mode ////////////////////////////////
-	public static int GameMode = 0;
+	public static int GameMode = Classic;
 
 	// Track
 	public const int     Desert   = 0;
